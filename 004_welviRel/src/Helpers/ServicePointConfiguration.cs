@@ -1,0 +1,66 @@
+using System.Net;
+using Xamarin.Forms;
+using System.Security.Cryptography.X509Certificates;
+
+namespace welviRel.Helpers
+{
+    public class ServicePointConfiguration
+    {
+        class CertDetails
+        {
+            public string For;
+            public string Key;
+        }
+
+        /// <summary>
+        /// Constructing this replaces the process-wide TLS settings and certificate callback, so it
+        /// affects every later request made through ServicePointManager.
+        /// </summary>
+        public ServicePointConfiguration()
+        {
+            ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
+
+            // Only the server certificate's public key is compared; chain and name errors in
+            // sslPolicyErrors are ignored, so rotating the server key needs a new entry in
+            // SupportedPublicKeys.
+            ServicePointManager.ServerCertificateValidationCallback = delegate (object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+            {
+                if (certificate == null)
+                {
+                    DependencyService.Get<Dependencies.IPlatformService>().Log("APP", $"Got a NULL cert");
+                    return false;
+                }
+
+                // GetPublicKeyString gives upper-case hex, and the comparison is exact and
+                // case-sensitive, so any new entry must use the same form.
+                string publicKey = certificate.GetPublicKeyString();
+                bool pass = false;
+                foreach (var p in SupportedPublicKeys)
+                {
+                    if (publicKey == p)
+                    {
+                        pass = true;
+                        break;
+                    }
+                }
+
+                if (!pass)
+                {
+                    DependencyService.Get<Dependencies.IPlatformService>().Log("APP", $"Got invalid cert on {certificate.Subject} {certificate.Issuer}");
+                }
+                return pass;
+            };
+        }
+
+
+        /// <summary>
+        /// Pinned keys as hex strings; a server whose key is not listed here is always rejected.
+        /// </summary>
+        readonly string[] SupportedPublicKeys = new string[] {
+            "3082010A02820101009951B811F5E954649D0C1F5C4A1B6C9E54DA68944A6FFD070EA459BC31B12A77B4D79A1AA88631F34BF95412BDCD9ED2E222EFAFA2AE0E84EE68F1BC595254CEB3D50AA193BCCEB4B8AC084C9429EF0ACC3CC999C613A0114032CB3C15FA7EF658EC9ADE28AE289868CBA79E09C782A028AD07ADC5844708F285061EE52B282CD533AB268E35ABA31E0E355F593F8A04AFC0B9C83213F1FF29FFA6434E8D5BBF3F569A49F1377FBFEC42B445F03DCEA69E8A5CF257542F4008664473C24B7EC5B0094CA0E21CB7B928405F782453FD31C4BADA64A4FF6518476CA7D9B5A17386A76FB457D9A5CA3FA62E5E9102A53BBEA259137214BA3D7431872D24567309DF0203010001",
+            "3082010A028201010081A0683232AF9F3A32D1D33C9A98B5664CEC8353C17664C4E9E259E241C026D6A532583BAC4245267AB5A58A3CA2E0CAA23493CF0816B5A039078EE0285C863A4585D5D6CCDFD673985790289E352E1120C5B13CC587295EC8EBC80ACB844E2EA4024AD37E1395704815CED9D1D5CD4BED187933FAE18D9184DF329D7FC0EDAE3532620816E0F2339B013E352A84F87951ECBA52C848A30BA190F215A068E073030CDAD150559AA0679470CB094276B5A84C6D59813DFAF2D044146D653A3CA73DBD6B8589C2FDEB2FD3B1A9EAFF964257D4DF9FCFC0351317D6464FF667A4D2C3599F87B15381E96500D2F1AD5581D41DBA5950A3606E3BEA4FCA5AD6C8363F0203010001",
+            "3082010A0282010100B760FAF1CFE868A7A3A9B24E3EFD6896B56EC36537E54E4BF9849BE9B95F311CDD21F7A820446F0FD2B1AC9D58248FAA1DFDCA7ED574C2E2B5708067CF2110024D59783C5B31AAA4DB1780304A2A34D36E6D3C56A07821416B2CD56EC9AA087F0CE3DF057BF3BD51263ABF2024970B075C2A327B8A3419FB1440A6DBF7040084BE846CF7574C75CEBA218C72FB49C9F778BD7ACA3DE9982DAA4F161950B0FEF81F8E1E4C61D903321888753594FD9FB75481110748A68C7DD57DACBC50EF5E5B568A82D945D7318E82AD5C291D31B3C7BB3F5BBCE0F66079ABAE630167B1994D8A0FD0DD7BE65BFEF0CADCBE5ECA6DD2829FD9D79D5ECB7365876614943145770203010001",
+            "3082010A0282010100EF97BF77D59485CF2679057BBEB829CE312CBD0478B2EE49567DCD504EF6990DFDAC7C32640B744C39348A8CE7A29B3907C3C8AED88B06C364BB7447F3243EAB98020C63E5C10BA97EED9FC65159B5644C7CCC7F8ED0A2F356A6B0EECA432F0E6AF87857D7D5787A659A7F41E8DA2A63E6C3738C3BA32B0C08D315E590DFC713A3D437CC64AE84D733FE26FB1BFB20186513BD7864BE4BAC15A7107573A43620108C17D904FE9A2E057B8550BAC8393BEA92A4876ECAD3535A087DD62A73EBF659F4DA9DA07B1D90051FB789247414E23E4761BFCBF9C08C5597FA40A280D4379B0E34100F30B8022602E17225970D42DCF0422C491E2AC67EBD07BFFD795B070203010001",
+        };
+    }
+}
