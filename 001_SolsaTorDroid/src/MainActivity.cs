@@ -1,5 +1,4 @@
 using System;
-using SharedLib;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -7,13 +6,13 @@ using Android.Runtime;
 using Android.Views;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using Android.Support.V7.Widget;
+using AndroidX.AppCompat.Widget;
 using Android.OS;
 using Plugin.PushNotification;
 using Xamarin.Forms;
 using welviRel.library.Droid.Renderers;
 using Xamarin.Essentials;
-using Android.Support.V7.App;
+using AndroidX.AppCompat.App;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Dialog;
 using System.Collections.Generic;
@@ -45,7 +44,7 @@ namespace SolsaTor.Droid
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
 
             // Forms.Context is only usable after Forms.Init above.
-            welviRel.library.Droid.EnvironmentInit.Init(global::Xamarin.Forms.Forms.Context);
+            welviRel.library.Droid.EnvironmentInit.Init(global::Xamarin.Forms.Forms.Context, savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             FFImageLoading.Forms.Platform.CachedImageRenderer.Init(true);
 
@@ -158,7 +157,7 @@ namespace SolsaTor.Droid
             Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
-        public Android.Support.V7.Widget.Toolbar GetToolbar() { return FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar); }
+        public AndroidX.AppCompat.Widget.Toolbar GetToolbar() { return FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar); }
 
         Action<int, Android.App.Result, Android.Content.Intent> _resultCallback;
 
@@ -253,7 +252,7 @@ namespace SolsaTor.Droid
             PushNotificationManager.NotificationContentTextKey  = "twi_body";
         }
 
-        public override void OnBuildNotification(Android.Support.V4.App.NotificationCompat.Builder notificationBuilder, IDictionary<string, object> parameters)
+        public override void OnBuildNotification(AndroidX.Core.App.NotificationCompat.Builder notificationBuilder, IDictionary<string, object> parameters)
         {
             base.OnBuildNotification(notificationBuilder, parameters);
         }

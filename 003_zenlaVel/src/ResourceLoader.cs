@@ -135,7 +135,7 @@ namespace zenlaVel
                 {
                     // If this load fails, the field stays null and the load is tried again on the
                     // next call.
-                    _assembly = Assembly.Load(new AssemblyName() { Name = "SharedLib.dll" });
+                    _assembly = Assembly.Load(new AssemblyName() { Name = "SharedLib" });
                 }
                 catch (Exception)
                 {

@@ -18,6 +18,8 @@ namespace welviRel
 
 		public static void d(string tag, string msg) => execute(tag, 'D', msg);
 
+		public static void d(string tag, string msg, string caller) => execute(tag, 'D', $"{caller}: {msg}");
+
 		public static void e(string tag, string msg) => execute(tag, 'E', msg);
 
 		/// <summary>
@@ -26,6 +28,8 @@ namespace welviRel
 		/// </summary>
 		public static void e(string tag, Exception ex, [CallerMemberName] string caller = null) =>
 			execute(tag, 'E', $"{caller} failed with {ex}");
+
+		public static void em(string tag, Exception ex, string msg) => execute(tag, 'E', $"{msg}: {ex}");
 
 		/// <summary>
 		/// Tags are written as "[tag]/D" or "[tag]/E".

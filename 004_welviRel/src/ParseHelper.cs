@@ -44,7 +44,7 @@ namespace welviRel
         /// Falls back to the default for design mode, empty input or text bool.TryParse rejects,
         /// such as "yes" or "1".
         /// </summary>
-        public static bool GetBool(string value, bool defaultValue)
+        public static bool GetBool(string value, bool defaultValue = false)
         {
             if (DesignMode.IsDesignModeEnabled || StringHelper.IsNullOrEmpty(value))
             {

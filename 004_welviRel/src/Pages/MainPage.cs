@@ -430,7 +430,7 @@ namespace welviRel.Pages
 						});
 					}
 
-					segmentedControl.SelectionChanged += async (object sender, SelectionChangedEventArgs e) =>
+					segmentedControl.SelectionChanged += async (object sender, Syncfusion.XForms.Buttons.SelectionChangedEventArgs e) =>
 					{
 						// The overlay is added on the first selection change, after layout,
 						// because its width depends on segmentedControl.Width; for a 375-wide bar
@@ -613,7 +613,7 @@ namespace welviRel.Pages
 			{
 				try
 				{
-					var result = await DependencyService.Get<ILoadingPageService>().ShowDialog(_applicationSettings.logoutButtonMessage, _applicationSettings.logoutButtonMessageHeader, "Yes", "No");
+					var result = await DependencyService.Get<ILoadingPageService>().ShowDialog(_applicationSettings.logoutButtonMessageHeader, _applicationSettings.logoutButtonMessage, "Yes", "No");
 					if (result)
 					{
 						if (_menuView != null)
@@ -825,7 +825,7 @@ namespace welviRel.Pages
 		{
 			try
 			{
-				var result = await DependencyService.Get<ILoadingPageService>().ShowDialog(_applicationSettings.logoutButtonMessage, _applicationSettings.logoutButtonMessageHeader, "Yes", "No");
+				var result = await DependencyService.Get<ILoadingPageService>().ShowDialog(_applicationSettings.logoutButtonMessageHeader, _applicationSettings.logoutButtonMessage, "Yes", "No");
 				if (result)
 				{
 					if (_menuView != null)

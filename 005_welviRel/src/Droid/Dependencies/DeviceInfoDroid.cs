@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Views;
 using welviRel.Dependencies;
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.Droid.Dependencies.DeviceInfoDroid))]
 namespace welviRel.Droid.Dependencies
 {
     /// <summary>

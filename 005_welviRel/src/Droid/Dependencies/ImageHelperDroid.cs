@@ -9,6 +9,7 @@ using welviRel.Dependencies;
 using welviRel.Models;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.Droid.Dependencies.ImageHelperDroid))]
 namespace welviRel.Droid.Dependencies
 {
     public class ImageHelperDroid : IImageHelper

@@ -9,6 +9,7 @@ using welviRel.Common;
 using welviRel.Models;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.Droid.Dependencies.LocalStoreDroid))]
 namespace welviRel.Droid.Dependencies
 {
     public class LocalStoreDroid : ILocalStore

@@ -15,6 +15,7 @@ using Android.Content;
 using Google.Android.Material.Snackbar;
 using Plugin.CurrentActivity;
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.Droid.Dependencies.PlatformServiceDroid))]
 namespace welviRel.Droid.Dependencies
 {
     public class PlatformServiceDroid : IPlatformService
@@ -41,6 +42,16 @@ namespace welviRel.Droid.Dependencies
             // Format is "name(code)", e.g. "2.1(45)".
             return string.Format("{0}({1})", pi.VersionName, pi.VersionCode);
         }
+
+        public string GetCurrentVersion() => GetAppVersion();
+
+        /// <summary>
+        /// 004 carries the level in the tag, as "[tag]/D"; a tag without one logs at D.
+        /// </summary>
+        public void Log(string tag, string msg) =>
+            Log(tag.Length > 2 && tag[tag.Length - 2] == '/' ? tag[tag.Length - 1] : 'D', tag, msg);
+
+        public void ClearWebViewCache() => new Android.Webkit.WebView(global::Android.App.Application.Context).ClearCache(true);
 
         public void Log(char level, string tag, string msg)
         {

@@ -11,6 +11,7 @@ using Android.Webkit;
 
 using Android.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.Droid.Dependencies.WebClientHelperDroid))]
 namespace welviRel.Droid.Dependencies 
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Java.Net;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(welviRel.BasicWebView), typeof(welviRel.library.Droid.BasicWebViewRenderer))]
 namespace welviRel.library.Droid
 {
     public class BasicWebViewRenderer : WebViewRenderer

@@ -7,6 +7,7 @@ using Switch = Android.Widget.Switch;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(welviRel.library.Droid.EntryRenderer))]
 namespace welviRel.library.Droid
 {
     public class EntryRenderer : Xamarin.Forms.Platform.Android.EntryRenderer

@@ -7,6 +7,7 @@ using Switch = Android.Widget.Switch;
 using Android.Widget;
 using Android.Text;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(welviRel.Controls.ICEditorInternal), typeof(welviRel.library.Droid.ICEditorRenderer))]
 namespace welviRel.library.Droid
 {
     public class ICEditorRenderer : EditorRenderer

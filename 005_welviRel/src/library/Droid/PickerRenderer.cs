@@ -4,6 +4,7 @@ using welviRel.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Picker), typeof(welviRel.library.Droid.PickerRenderer))]
 namespace welviRel.library.Droid
 {
     public class PickerRenderer : Xamarin.Forms.Platform.Android.PickerRenderer

@@ -108,7 +108,7 @@ namespace welviRel.library.Droid.Controls
             string encoding = "UTF-8";
 
 
-            if (Dependencies.norreVanLocalCacheHelper.LocalFileExists(localfileName))
+            if (welviRel.Dependencies.norreVanLocalCacheHelper.LocalFileExists(localfileName))
             {
                 WebResourceResponse response = null;
 
@@ -116,7 +116,7 @@ namespace welviRel.library.Droid.Controls
                 {
                     if (mime.StartsWith("image", StringComparison.OrdinalIgnoreCase))
                     {
-                        var image = Dependencies.norreVanLocalCacheHelper.GetLocalFileBinary(localfileName);
+                        var image = welviRel.Dependencies.norreVanLocalCacheHelper.GetLocalFileBinary(localfileName);
                         encoding = "binary";
 
                         // An empty or blank cache file counts as a miss and the resource is
@@ -134,7 +134,7 @@ namespace welviRel.library.Droid.Controls
                     }
                     else
                     {
-                        var text = Dependencies.norreVanLocalCacheHelper.GetLocalFileAsText(localfileName);
+                        var text = welviRel.Dependencies.norreVanLocalCacheHelper.GetLocalFileAsText(localfileName);
                         if (string.IsNullOrWhiteSpace(text))
                             response = null;
                         else
@@ -190,7 +190,7 @@ namespace welviRel.library.Droid.Controls
                         if (image.Length == 0)
                             continue;
 
-                        Dependencies.norreVanLocalCacheHelper.SaveAsLocalFile(localfileName, image);
+                        welviRel.Dependencies.norreVanLocalCacheHelper.SaveAsLocalFile(localfileName, image);
                         return new global::Android.Webkit.WebResourceResponse(mime, encoding, new MemoryStream(image));
                     }
 
@@ -198,7 +198,7 @@ namespace welviRel.library.Droid.Controls
                     if (string.IsNullOrWhiteSpace(text))
                         continue;
 
-                    Dependencies.norreVanLocalCacheHelper.SaveAsLocalFile(localfileName, text);
+                    welviRel.Dependencies.norreVanLocalCacheHelper.SaveAsLocalFile(localfileName, text);
                     return new global::Android.Webkit.WebResourceResponse(mime, encoding, new MemoryStream(Encoding.UTF8.GetBytes(text)));
 
                 }

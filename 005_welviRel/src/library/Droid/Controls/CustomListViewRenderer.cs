@@ -5,14 +5,14 @@ using Xamarin.Forms.Platform.Android;
 using Android.Content;
 using Android.Widget;
 
-[assembly: ExportRenderer(typeof(ListView), typeof(CustomListViewRenderer))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.ListView), typeof(CustomListViewRenderer))]
 namespace welviRel.library.Droid.Controls
 {
     public class CustomListViewRenderer : ListViewRenderer
     {
         public CustomListViewRenderer(Context context) : base(context) { }
 
-        protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.ListView> e)
         {
             base.OnElementChanged(e);
             if (Control == null) return;

@@ -19,6 +19,7 @@ using Application = Xamarin.Forms.Application;
 using Color = Android.Graphics.Color;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.library.Droid.Dependancies.LoadingPageServiceDroid))]
 namespace welviRel.library.Droid.Dependancies {
     /// <summary>
     /// Shows Xamarin.Forms pages as full-screen, non-cancelable native dialogs over the current

@@ -2,6 +2,7 @@ using System;
 using System.Timers;
 using welviRel.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(welviRel.library.Droid.Dependencies.PclTimer))]
 namespace welviRel.library.Droid.Dependencies
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Android.App;
+using Android.Runtime;
 using Android.Content;
 using Android.Graphics;
 using Android.Net;

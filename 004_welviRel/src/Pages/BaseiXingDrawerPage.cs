@@ -1,0 +1,11 @@
+using welviRel.Controls;
+
+namespace welviRel.Pages
+{
+    /// <summary>
+    /// Base of the app's drawer page.
+    /// </summary>
+    public class BaseiXingDrawerPage : ContentMasterPage
+    {
+    }
+}

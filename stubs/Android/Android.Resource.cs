@@ -1,0 +1,34 @@
+// Stand-in for the phone: the framework's resource ids (android.R) that 005 names, the Manifest
+// class and the Android.Media namespace that 005 imports.
+namespace Android
+{
+    public sealed class Resource
+    {
+        Resource() { }
+
+        public sealed class Color
+        {
+            Color() { }
+
+            public const int Transparent = 0x0106000d;
+        }
+
+        public sealed class Id
+        {
+            Id() { }
+
+            public const int Content = 0x01020002;
+        }
+    }
+
+    public sealed class Manifest
+    {
+        Manifest() { }
+    }
+}
+
+namespace Android.Media
+{
+    // 005 imports the namespace and uses nothing from it.
+    internal sealed class NamespaceMarker { }
+}

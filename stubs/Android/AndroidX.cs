@@ -1,0 +1,57 @@
+// Stand-in for the phone: the AndroidX types that 001 and 005 reach (AppCompatActivity, Toolbar,
+// DrawerLayout, NotificationCompat.Builder).
+using Android.App;
+using Android.Content;
+using Android.Graphics.Drawables;
+using Android.Views;
+
+namespace AndroidX.AppCompat.App
+{
+    public class AppCompatActivity : Activity
+    {
+        public AppCompatActivity() { }
+    }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    public class Toolbar : ViewGroup
+    {
+        public Toolbar(Context context) : base(context) { }
+
+        public Drawable NavigationIcon { get; set; }
+    }
+}
+
+namespace AndroidX.DrawerLayout.Widget
+{
+    public class DrawerLayout : ViewGroup
+    {
+        public DrawerLayout(Context context) : base(context) { }
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public class NotificationCompat
+    {
+        NotificationCompat() { }
+
+        public class Builder : Java.Lang.Object
+        {
+            readonly Notification.Builder _builder;
+
+            public Builder(Context context, string channelId) { _builder = new Notification.Builder(context, channelId); }
+
+            public Builder SetContentTitle(string title) { _builder.SetContentTitle(title); return this; }
+
+            public Builder SetContentText(string text) { _builder.SetContentText(text); return this; }
+
+            public Builder SetSmallIcon(int icon) { _builder.SetSmallIcon(icon); return this; }
+
+            public Builder SetContentIntent(PendingIntent intent) { _builder.SetContentIntent(intent); return this; }
+
+            public Notification Build() => _builder.Build();
+        }
+    }
+}

@@ -1,0 +1,67 @@
+// Stand-in for Xamarin.Essentials (the served 1.8.1 build throws for every call this code
+// makes): Preferences, SecureStorage and DeviceDisplay, with only the calls that welviRel and
+// welviRel.Droid make. Values live in memory for the life of the process. Platform, the
+// Android-only part, stands in stubs/Android.
+using System.Collections.Concurrent;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public static class Preferences
+    {
+        static readonly ConcurrentDictionary<string, string> _values = new ConcurrentDictionary<string, string>();
+
+        public static bool ContainsKey(string key) => _values.ContainsKey(key);
+
+        public static void Set(string key, string value) => _values[key] = value;
+    }
+
+    public static class SecureStorage
+    {
+        static readonly ConcurrentDictionary<string, string> _values = new ConcurrentDictionary<string, string>();
+
+        public static Task SetAsync(string key, string value)
+        {
+            _values[key] = value;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Null when nothing is stored under the key.
+        /// </summary>
+        public static Task<string> GetAsync(string key)
+        {
+            _values.TryGetValue(key, out var value);
+            return Task.FromResult(value);
+        }
+
+        public static bool Remove(string key) => _values.TryRemove(key, out _);
+    }
+
+    public struct DisplayInfo
+    {
+        public DisplayInfo(double width, double height, double density)
+        {
+            Width = width;
+            Height = height;
+            Density = density;
+        }
+
+        /// <summary>
+        /// Width and height are in pixels.
+        /// </summary>
+        public double Width { get; }
+
+        public double Height { get; }
+
+        public double Density { get; }
+    }
+
+    public static class DeviceDisplay
+    {
+        /// <summary>
+        /// Settable so that the stand-in phone can give its own screen; all zero until it does.
+        /// </summary>
+        public static DisplayInfo MainDisplayInfo { get; set; }
+    }
+}

@@ -1,0 +1,267 @@
+// Stand-in for the phone's screen and the user's hand: draws what is visible as text (the page,
+// its title, labels, fields, buttons, list items, tabs, toolbar items and web view, then
+// dialogs, alerts, snackbars, notifications and intents sent to other apps on top) and carries
+// out typed commands on what is drawn.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Android.App;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+using AView = Android.Views.View;
+using FApplication = Xamarin.Forms.Application;
+
+namespace Phone
+{
+    public sealed partial class StandInPhone
+    {
+        public string Screen()
+        {
+            string text = null;
+            Ui.Run(() => text = Draw());
+            return text;
+        }
+
+        string Draw()
+        {
+            _tappables.Clear();
+            _fields.Clear();
+            var sb = new StringBuilder();
+            var app = FApplication.Current;
+            if (app?.MainPage != null)
+            {
+                var modals = app.MainPage.Navigation.ModalStack;
+                DrawPage(modals.Count > 0 ? modals[modals.Count - 1] : app.MainPage, sb, null);
+            }
+            foreach (var dialog in StandInSystem.ShowingDialogs)
+            {
+                sb.AppendLine("--- dialog ---");
+                DrawNative(dialog.Window.DecorView, sb);
+            }
+            foreach (var alert in _alerts.Where(a => !a.Result.Task.IsCompleted).ToList())
+            {
+                sb.AppendLine($"--- alert: {alert.Title} ---").AppendLine(alert.Message);
+                if (alert.Cancel != null)
+                    Tappable(sb, alert.Cancel, () => { alert.SetResult(false); });
+                if (alert.Accept != null)
+                    Tappable(sb, alert.Accept, () => { alert.SetResult(true); });
+            }
+            foreach (var sheet in _sheets.Where(s => !s.Result.Task.IsCompleted).ToList())
+            {
+                sb.AppendLine($"--- choose: {sheet.Title} ---");
+                foreach (var b in sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null))
+                    Tappable(sb, b, () => sheet.SetResult(b));
+            }
+            foreach (var snackbar in StandInSystem.ShowingSnackbars)
+            {
+                sb.AppendLine("--- snackbar ---");
+                DrawNative(snackbar.View, sb);
+            }
+            foreach (var n in StandInSystem.Notifications)
+                sb.AppendLine($"notification ({n.Value.ChannelId}): {n.Value}");
+            foreach (var started in StandInSystem.StartedActivities)
+                sb.AppendLine($"intent: {started}");
+            foreach (var crash in _crashes)
+                sb.AppendLine($"!! app error: {crash}");
+            return sb.ToString();
+        }
+
+        void DrawPage(Page page, StringBuilder sb, NavigationPage nav)
+        {
+            switch (page)
+            {
+                case MasterDetailPage md:
+                    if (md.IsPresented && md.Master != null)
+                    {
+                        sb.AppendLine("--- drawer ---");
+                        DrawPage(md.Master, sb, null);
+                        sb.AppendLine("--- end of drawer ---");
+                    }
+                    if (md.Detail != null)
+                        DrawPage(md.Detail, sb, null);
+                    return;
+                case NavigationPage np:
+                    if (np.CurrentPage != null)
+                        DrawPage(np.CurrentPage, sb, np);
+                    return;
+            }
+            if (nav == null || NavigationPage.GetHasNavigationBar(page))
+            {
+                sb.AppendLine($"== {page.Title} ==");
+                foreach (var item in page.ToolbarItems)
+                    Tappable(sb, item.Text, () => ((IMenuItemController)item).Activate());
+            }
+            if (page is ContentPage cp && cp.Content != null)
+                DrawView(cp.Content, sb);
+        }
+
+        void DrawView(Element element, StringBuilder sb)
+        {
+            if (element is VisualElement ve && !ve.IsVisible)
+                return;
+            switch (element)
+            {
+                case Label label:
+                    var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+                    var tap = label.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if (tap != null)
+                        Tappable(sb, text, () => tap.SendTapped(label));
+                    else if (!string.IsNullOrEmpty(text))
+                        sb.AppendLine(text);
+                    return;
+                case Entry entry:
+                    var name = entry.Placeholder ?? entry.AutomationId ?? "field";
+                    sb.AppendLine($"{name}: [{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]");
+                    _fields.Add((name, value => entry.Text = value));
+                    return;
+                case Button button:
+                    Tappable(sb, button.Text, () => button.SendClicked());
+                    return;
+                case ListView list:
+                    DrawList(list, sb);
+                    return;
+                case Syncfusion.XForms.Buttons.SfSegmentedControl tabs:
+                    DrawTabs(tabs, sb);
+                    return;
+            }
+            if (element is VisualElement v && Platform.GetRenderer(v) is IVisualElementRenderer r
+                && r.GetType().GetProperty("Control")?.GetValue(r) is Android.Webkit.WebView web)
+            {
+                sb.AppendLine($"web: {web.Url} \"{web.Title}\"");
+                return;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                DrawView(child, sb);
+        }
+
+        void DrawList(ListView list, StringBuilder sb)
+        {
+            if (!(list.ItemsSource is IEnumerable items))
+                return;
+            var index = 0;
+            foreach (var item in items.Cast<object>().ToList())
+            {
+                var row = index++;
+                var cell = list.ItemTemplate?.CreateContent() as Cell;
+                string text = item.ToString();
+                if (cell != null)
+                {
+                    cell.BindingContext = item;
+                    var inner = new StringBuilder();
+                    if (cell is TextCell tc)
+                        inner.Append(tc.Text);
+                    else if (cell is ViewCell vc && vc.View != null)
+                        DrawView(vc.View, inner);
+                    text = inner.ToString().Trim().Replace(Environment.NewLine, " ");
+                }
+                Tappable(sb, text, () => list.NotifyRowTapped(row, cell));
+            }
+        }
+
+        void DrawTabs(Syncfusion.XForms.Buttons.SfSegmentedControl tabs, StringBuilder sb)
+        {
+            var segments = (tabs.ItemsSource as IEnumerable)?.Cast<Syncfusion.XForms.Buttons.SfSegmentItem>().ToList()
+                ?? new List<Syncfusion.XForms.Buttons.SfSegmentItem>();
+            sb.Append("tabs:");
+            for (var i = 0; i < segments.Count; i++)
+            {
+                var index = i;
+                sb.Append(i == tabs.SelectedIndex ? $" |*{segments[i].Text}*" : $" | {segments[i].Text}");
+                _tappables.Add((segments[i].Text, () => tabs.SelectedIndex = index));
+            }
+            sb.AppendLine(" |");
+        }
+
+        void DrawNative(AView view, StringBuilder sb)
+        {
+            switch (view)
+            {
+                case IVisualElementRenderer renderer when renderer.Element is Page page:
+                    DrawPage(page, sb, null);
+                    return;
+                case IVisualElementRenderer renderer:
+                    DrawView(renderer.Element, sb);
+                    return;
+                case Android.Widget.Button button:
+                    Tappable(sb, button.Text, () => button.PerformClick());
+                    return;
+                case Android.Widget.TextView tv:
+                    sb.AppendLine(tv.Text);
+                    return;
+                case Android.Views.ViewGroup group:
+                    for (var i = 0; i < group.ChildCount; i++)
+                        DrawNative(group.GetChildAt(i), sb);
+                    return;
+            }
+        }
+
+        void Tappable(StringBuilder sb, string text, Action tap)
+        {
+            sb.AppendLine($"[{text}]");
+            _tappables.Add((text, tap));
+        }
+
+        // Carries out one command and runs until the app is idle; returns what went wrong, or null.
+        public string Do(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, 2);
+            var arg = words.Length > 1 ? words[1].Trim() : "";
+            string error = null;
+            switch (words[0])
+            {
+                case "screen":
+                case "":
+                    break;
+                case "tap":
+                    Ui.Run(() =>
+                    {
+                        Draw();
+                        // The last match is the one on top (dialogs are drawn after the page).
+                        var target = _tappables.LastOrDefault(t => t.text == arg);
+                        if (target.tap == null)
+                            error = $"nothing to tap called \"{arg}\"";
+                        else
+                            target.tap();
+                    });
+                    break;
+                case "type":
+                    Ui.Run(() =>
+                    {
+                        Draw();
+                        var field = _fields.Where(f => arg.StartsWith(f.name + " ") || arg == f.name)
+                            .OrderByDescending(f => f.name.Length).FirstOrDefault();
+                        if (field.type == null)
+                            error = $"no field for \"{arg}\"";
+                        else
+                            field.type(arg.Substring(field.name.Length).Trim());
+                    });
+                    break;
+                case "back":
+                    Ui.Run(() => Activity.OnBackPressed());
+                    break;
+                case "menu":
+                    Ui.Run(() =>
+                    {
+                        if (FApplication.Current?.MainPage is MasterDetailPage md)
+                            md.IsPresented = !md.IsPresented;
+                        else
+                            error = "no drawer";
+                    });
+                    break;
+                case "pause":
+                    Ui.Run(() => { _instrumentation.CallActivityOnPause(Activity); _instrumentation.CallActivityOnStop(Activity); });
+                    break;
+                case "resume":
+                    Ui.Run(() => { _instrumentation.CallActivityOnStart(Activity); _instrumentation.CallActivityOnResume(Activity); });
+                    break;
+                default:
+                    return $"unknown command \"{words[0]}\"";
+            }
+            Settle();
+            return error;
+        }
+    }
+}

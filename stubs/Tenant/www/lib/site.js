@@ -1,0 +1,1 @@
+function ready() { return true; }
