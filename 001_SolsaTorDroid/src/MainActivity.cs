@@ -66,7 +66,7 @@ namespace SolsaTor.Droid
 
             // The screen sizes passed here are raw pixels from DisplayMetrics, unlike
             // getDeviceSize, which returns density-independent units.
-            applicationNew = new welviRel.App("https://mobile-uat.example", "AllDevices", "SolsaTor", LoadingApplicationImage(), getDeviceSize(), this.Resources.DisplayMetrics.WidthPixels, this.Resources.DisplayMetrics.HeightPixels, catchResource);
+            applicationNew = new welviRel.App(Intent?.GetStringExtra("baseHostUrl") ?? "https://mobile-uat.example", "AllDevices", "SolsaTor", LoadingApplicationImage(), getDeviceSize(), this.Resources.DisplayMetrics.WidthPixels, this.Resources.DisplayMetrics.HeightPixels, catchResource);
 
             LoadApplication(applicationNew);
 

@@ -3,6 +3,7 @@
 // and the UI-thread posting that the platform services, timers and WebView use. A renderer is
 // made through Registrar for an element's type, as on a phone; the built-in renderers here make
 // their native control and nothing more (they neither measure nor draw).
+using System.Reflection;
 using System;
 using System.Threading;
 using Xamarin.Forms;
@@ -301,8 +302,13 @@ namespace Xamarin.Forms.Platform.Android
         public static IVisualElementRenderer GetRenderer(VisualElement bindable) =>
             (IVisualElementRenderer)bindable.GetValue(RendererProperty);
 
-        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value) =>
+        // An element with a renderer is enabled on the platform: its queued alerts go out.
+        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
+        {
             bindable.SetValue(RendererProperty, value);
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                ?.SetValue(bindable, value != null);
+        }
 
         // The renderer registered for the element's type (or its nearest base type), made with
         // the context, and given the element.

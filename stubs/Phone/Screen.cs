@@ -88,7 +88,7 @@ namespace Phone
                         DrawPage(np.CurrentPage, sb, np);
                     return;
             }
-            if (nav == null || NavigationPage.GetHasNavigationBar(page))
+            if ((nav == null || NavigationPage.GetHasNavigationBar(page)) && (!string.IsNullOrEmpty(page.Title) || page.ToolbarItems.Count > 0))
             {
                 sb.AppendLine($"== {page.Title} ==");
                 foreach (var item in page.ToolbarItems)
@@ -130,7 +130,8 @@ namespace Phone
             if (element is VisualElement v && Platform.GetRenderer(v) is IVisualElementRenderer r
                 && r.GetType().GetProperty("Control")?.GetValue(r) is Android.Webkit.WebView web)
             {
-                sb.AppendLine($"web: {web.Url} \"{web.Title}\"");
+                if (web.Url != null)
+                    sb.AppendLine($"web: {web.Url} \"{web.Title}\"");
                 return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())

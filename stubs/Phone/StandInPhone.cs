@@ -35,6 +35,7 @@ namespace Phone
         public StandInPhone(string dataFolder)
         {
             // The app's private storage (Environment.SpecialFolder.Personal) is this folder.
+            Network.Watch();
             Directory.CreateDirectory(dataFolder);
             Environment.SetEnvironmentVariable("HOME", dataFolder);
             Ui.Crashed += ex =>
@@ -91,7 +92,7 @@ namespace Phone
         {
             for (var i = 0; i < 20; i++)
             {
-                Ui.WaitUntilIdle();
+                Ui.WaitUntilIdle(() => Network.Busy);
                 var changed = false;
                 Ui.Run(() => changed = UpdatePlatform());
                 if (!changed)

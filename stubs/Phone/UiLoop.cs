@@ -67,15 +67,15 @@ namespace Phone
                 Crashed?.Invoke(error);
         }
 
-        // Idle: nothing queued or running, and nothing has run for quietMs (a network answer or a
+        // Idle: nothing queued, running or busy, and nothing has run for quietMs (a network answer or a
         // short timer still on its way posts within that time).
-        public void WaitUntilIdle(int quietMs = 400, int maxMs = 20000)
+        public void WaitUntilIdle(Func<bool> busy, int quietMs = 400, int maxMs = 20000)
         {
             var total = Stopwatch.StartNew();
             while (total.ElapsedMilliseconds < maxMs)
             {
                 Thread.Sleep(20);
-                if (_queue.Count > 0 || Volatile.Read(ref _running) == 1)
+                if (_queue.Count > 0 || Volatile.Read(ref _running) == 1 || busy())
                     continue;
                 lock (_sinceLastWork)
                     if (_sinceLastWork.ElapsedMilliseconds >= quietMs)

@@ -102,6 +102,21 @@ namespace welviRel.Models
         public double loadingPageImageWidth { get; set; }
         public double loadingPageImageHeight { get; set; }
 
+        // App shape and colours, which MetadataService hands on to IC
+        public bool isDrawerApp { get; set; }
+        public bool tabBarApp { get; set; }
+        public bool combinedApp { get; set; }
+        public bool disableDrawerMenuSlideOut { get; set; }
+        public string barBackgroundColor { get; set; }
+        public string menuIconColor { get; set; }
+        public string menuTextColor { get; set; }
+        public string tabBarBackColor { get; set; }
+        public string tabBarTextColor { get; set; }
+        public string tabBarIconColor { get; set; }
+        public string tabBarSelectedForeColor { get; set; }
+        public string tabBarSelectedBackColor { get; set; }
+        public string drawerBackImage { get; set; }
+
         // Hosts the user can switch to
         public List<HostInfo> HostOverrideList { get; set; } = new List<HostInfo>();
 

@@ -1,4 +1,6 @@
 using System;
+using welviRel.Controls;
+using welviRel.Services;
 using Xamarin.Forms;
 
 namespace welviRel.Pages
@@ -11,6 +13,10 @@ namespace welviRel.Pages
         readonly Action<StackLayout> _preStartup;
         readonly Action<StackLayout> _postStartup;
         readonly bool _showTouchId;
+        readonly StackLayout _layout;
+        readonly Entry _username;
+        readonly Entry _password;
+        readonly Label _message;
 
         /// <summary>
         /// True while a sign-in is running.
@@ -23,13 +29,35 @@ namespace welviRel.Pages
         public static bool LogoutInProgressOrSkipShowTouchId { get; set; }
 
         /// <summary>
-        /// preStartup and postStartup are given the page's layout, before and after it is built.
+        /// postStartup is given the page's layout once it is built; preStartup gets it once the
+        /// user is signed in, before the page closes.
         /// </summary>
         public LoginPage(Action<StackLayout> preStartup, Action<StackLayout> postStartup, bool showTouchId)
         {
             _preStartup = preStartup;
             _postStartup = postStartup;
             _showTouchId = showTouchId;
+
+            var settings = MetadataService.AppSettings;
+            BackgroundColor = ParseHelper.GetColor(settings.loginPageBackgroundColor, Color.White);
+            _username = new norreVanEntry { Placeholder = "Username" };
+            _password = new norreVanEntry { Placeholder = "Password", IsPassword = true };
+            _message = new Label { TextColor = Color.Red };
+            var signIn = new Button { Text = "Sign in" };
+            signIn.Clicked += (s, e) => SignIn();
+
+            _layout = new StackLayout
+            {
+                Padding = new Thickness(24),
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                Children = { new Label { Text = IC.ApplicationName, FontSize = 22 }, _username, _password, signIn, _message }
+            };
+            Content = _layout;
+            _postStartup?.Invoke(_layout);
+        }
+
+        void SignIn()
+        {
         }
     }
 }
