@@ -36,7 +36,10 @@ namespace Tests
         public string Do(string command)
         {
             _process.StandardInput.WriteLine(command);
-            return Screen = ReadScreen();
+            Screen = ReadScreen();
+            if (Screen.StartsWith("?? "))
+                throw new InvalidOperationException($"{command}: {Screen}");
+            return Screen;
         }
 
         string ReadScreen()

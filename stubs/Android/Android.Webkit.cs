@@ -132,7 +132,7 @@ namespace Android.Webkit
         public WebHistoryItem GetItemAtIndex(int index) => index >= 0 && index < _items.Length ? _items[index] : null;
     }
 
-    public class WebView : ViewGroup
+    public partial class WebView : ViewGroup
     {
         readonly List<string> _history = new List<string>();
         int _index = -1;
@@ -174,6 +174,7 @@ namespace Android.Webkit
                 _history.RemoveRange(_index + 1, _history.Count - _index - 1);
             _history.Add(url);
             _index = _history.Count - 1;
+            Show(url);
         }
 
         public bool CanGoBack() => _index > 0;
@@ -181,7 +182,7 @@ namespace Android.Webkit
         public void GoBack()
         {
             if (CanGoBack())
-                _index--;
+                Show(_history[--_index]);
         }
 
         public WebBackForwardList CopyBackForwardList() => new WebBackForwardList(_history, _index);

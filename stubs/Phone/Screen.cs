@@ -140,6 +140,8 @@ namespace Phone
 
         void DrawList(ListView list, StringBuilder sb)
         {
+            if (list.Header is View header)
+                DrawView(header, sb);
             if (!(list.ItemsSource is IEnumerable items))
                 return;
             var index = 0;
@@ -156,7 +158,8 @@ namespace Phone
                         inner.Append(tc.Text);
                     else if (cell is ViewCell vc && vc.View != null)
                         DrawView(vc.View, inner);
-                    text = inner.ToString().Trim().Replace(Environment.NewLine, " ");
+                    // An icon font's glyphs (private-use characters) are pictures, not text.
+                    text = System.Text.RegularExpressions.Regex.Replace(inner.ToString().Replace(Environment.NewLine, " "), "[\uE000-\uF8FF]", "").Trim();
                 }
                 Tappable(sb, text, () => list.NotifyRowTapped(row, cell));
             }

@@ -69,7 +69,7 @@ namespace Phone
 
         // Idle: nothing queued, running or busy, and nothing has run for quietMs (a network answer or a
         // short timer still on its way posts within that time).
-        public void WaitUntilIdle(Func<bool> busy, int quietMs = 400, int maxMs = 20000)
+        public void WaitUntilIdle(Func<bool> busy, int quietMs = 800, int maxMs = 20000)
         {
             var total = Stopwatch.StartNew();
             while (total.ElapsedMilliseconds < maxMs)

@@ -1,5 +1,6 @@
 using System;
 using welviRel.Controls;
+using welviRel.Helpers;
 using welviRel.Services;
 using Xamarin.Forms;
 
@@ -56,8 +57,31 @@ namespace welviRel.Pages
             _postStartup?.Invoke(_layout);
         }
 
-        void SignIn()
+        async void SignIn()
         {
+            if (LoginInProgress)
+            {
+                return;
+            }
+            if (!StringHelper.HasValue(_username.Text) || !StringHelper.HasValue(_password.Text))
+            {
+                _message.Text = ParseHelper.GetMsgOrDefault(MsgId.UserPassReq);
+                return;
+            }
+            LoginInProgress = true;
+            _message.Text = null;
+            var error = await LoginService.SignInAsync(_username.Text.Trim(), _password.Text);
+            if (error != null)
+            {
+                LoginInProgress = false;
+                _message.Text = error;
+                return;
+            }
+            MainDrawerPage.Instance.LoadMenu();
+            _preStartup?.Invoke(_layout);
+            await Navigation.PopModalAsync(false);
+            LoginInProgress = false;
+            MessagingCenter.Send(IC.MC, "LoginStateChanged");
         }
     }
 }

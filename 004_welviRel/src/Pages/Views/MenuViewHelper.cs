@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using welviRel.Common;
+using welviRel.Helpers;
+using welviRel.Services;
 using welviRel.Dependencies;
 
 namespace welviRel.Pages.Views
@@ -25,7 +29,13 @@ namespace welviRel.Pages.Views
         /// </summary>
         public ICollection<DownloadImageResult> GenerateImageList()
         {
-            return new List<DownloadImageResult>();
+            return LoginService.Menu.Select(item => new DownloadImageResult
+            {
+                MenuItem = item,
+                DrawerMenuData = StringHelper.HasValue(item.hamburgerMenuImage)
+                    ? GlobalFunctions.LoadImageDataFromUrl(GlobalFunctions.GetSimpleImageURL(IC.BaseHostUrl, item.hamburgerMenuImage))?.Data
+                    : null
+            }).ToList();
         }
     }
 }
