@@ -13,7 +13,7 @@ namespace Tests
         static readonly Lazy<bool> Started = new Lazy<bool>(() =>
         {
             var home = Path.Combine(Path.GetTempPath(), "solsator-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             Xamarin.Forms.Forms.Init(new SolsaTor.Droid.MainActivity(), null);
             FreshIOC.Container.Register<IXApplicationSettings, ApplicationSettings>();

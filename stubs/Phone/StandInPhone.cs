@@ -34,9 +34,10 @@ namespace Phone
 
         public StandInPhone(string dataFolder)
         {
-            // The app's private storage (Environment.SpecialFolder.Personal) is this folder.
+            // The app's private files folder (Environment.SpecialFolder.Personal, which .NET finds
+            // as HOME/Documents) is Documents in this folder.
             Network.Watch();
-            Directory.CreateDirectory(dataFolder);
+            Directory.CreateDirectory(Path.Combine(dataFolder, "Documents"));
             Environment.SetEnvironmentVariable("HOME", dataFolder);
             Ui.Crashed += ex =>
             {

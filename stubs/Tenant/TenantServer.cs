@@ -155,6 +155,7 @@ namespace Tenant
 
         static string Html(string title, string body) =>
             $"<html><head><title>{title}</title><link rel=\"stylesheet\" href=\"/lib/site.css\">" +
+            "<link rel=\"stylesheet\" href=\"/lib/shared.css\">" +
             $"<script src=\"/lib/site.js\"></script></head><body><h1>{title}</h1>{body}</body></html>";
 
         static string Mime(string path) =>

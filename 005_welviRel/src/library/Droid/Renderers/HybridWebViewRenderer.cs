@@ -202,7 +202,7 @@ namespace welviRel.library.Droid.Renderers
 
         private void NewElement_GoBack(object sender, EventArgs e) { Control.GoBack(); }
 
-        private class JavaScriptWebViewClient : WebViewClient
+        private class JavaScriptWebViewClient : welviRel.library.Droid.Controls.CacheEnabledWebViewClient
         {
             private readonly string _javascript;
             private bool _setupCookies;
