@@ -39,6 +39,23 @@ namespace Android.Webkit
                 LoadUrl(target);
         }
 
+        // Whether the page has a file input, and the files the chooser gave it.
+        public bool HasFileInput { get; private set; }
+        public IReadOnlyList<string> ChosenFiles { get; private set; } = new string[0];
+
+        sealed class ChooserParams : WebChromeClient.FileChooserParams { }
+
+        sealed class FileCallback : Java.Lang.Object, IValueCallback
+        {
+            readonly WebView _view;
+            public FileCallback(WebView view) { _view = view; }
+            public void OnReceiveValue(Java.Lang.Object value) =>
+                _view.ChosenFiles = value == null ? new string[0] : ((Java.Lang.Object[])value).Select(u => u.ToString()).ToArray();
+        }
+
+        // The user taps the page's file input: the chrome client may show a chooser.
+        public bool ChooseFile() => WebChromeClient != null && WebChromeClient.OnShowFileChooser(this, new FileCallback(this), new ChooserParams());
+
         async void Show(string url)
         {
             var generation = ++_generation;
@@ -62,6 +79,8 @@ namespace Android.Webkit
                 _history[_index] = url = next;
             }
             var title = html == null ? null : Regex.Match(html, "<title>(.*?)</title>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            HasFileInput = html != null && Regex.IsMatch(html, "<input[^>]*type=\"file\"", RegexOptions.IgnoreCase);
+            ChosenFiles = new string[0];
             Title = title != null && title.Success ? title.Groups[1].Value : html == null ? "Webpage not available" : url;
             foreach (var resource in ResourcesOf(html, url))
             {

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Android.App;
 using Xamarin.Forms;
@@ -18,6 +19,9 @@ namespace Phone
 {
     public sealed partial class StandInPhone
     {
+        Android.Webkit.WebView _web;
+        int _intentsSeen;
+
         public string Screen()
         {
             string text = null;
@@ -29,7 +33,10 @@ namespace Phone
         {
             _tappables.Clear();
             _fields.Clear();
+            _web = null;
             var sb = new StringBuilder();
+            if (Activity.IsFinishing)
+                return "(the app has closed)" + Environment.NewLine;
             var app = FApplication.Current;
             if (app?.MainPage != null)
             {
@@ -62,7 +69,7 @@ namespace Phone
             }
             foreach (var n in StandInSystem.Notifications)
                 sb.AppendLine($"notification ({n.Value.ChannelId}): {n.Value}");
-            foreach (var started in StandInSystem.StartedActivities)
+            foreach (var started in StandInSystem.StartedActivities.Skip(_intentsSeen))
                 sb.AppendLine($"intent: {started}");
             foreach (var crash in _crashes)
                 sb.AppendLine($"!! app error: {crash}");
@@ -130,8 +137,13 @@ namespace Phone
             if (element is VisualElement v && Platform.GetRenderer(v) is IVisualElementRenderer r
                 && r.GetType().GetProperty("Control")?.GetValue(r) is Android.Webkit.WebView web)
             {
+                _web = _web ?? web;
                 if (web.Url != null)
                     sb.AppendLine($"web: {web.Url} \"{web.Title}\"");
+                if (web.HasFileInput)
+                    Tappable(sb, "Choose file", () => web.ChooseFile());
+                foreach (var file in web.ChosenFiles)
+                    sb.AppendLine($"file chosen: {file}");
                 return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
@@ -214,8 +226,42 @@ namespace Phone
             var words = line.Trim().Split(new[] { ' ' }, 2);
             var arg = words.Length > 1 ? words[1].Trim() : "";
             string error = null;
+            _intentsSeen = StandInSystem.StartedActivities.Count;
             switch (words[0])
             {
+                case "link":
+                    Ui.Run(() =>
+                    {
+                        Draw();
+                        if (_web == null)
+                            error = "no web page";
+                        else
+                            _web.ClickLink(arg);
+                    });
+                    break;
+                case "js":
+                    Android.Webkit.WebView web = null;
+                    Ui.Run(() => { Draw(); web = _web; });
+                    // The page calls invokeCSharpAction, which the app's script hands to its
+                    // JavaScript interface; Android runs that on its own bridge thread.
+                    var bridge = web?.JavascriptInterfaces.Values.SelectMany(o => o.GetType().GetMethods().Select(m => (o, m)))
+                        .FirstOrDefault(x => x.m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == "invokeAction");
+                    if (bridge?.m == null)
+                        error = "the page has no bridge";
+                    else
+                        System.Threading.Tasks.Task.Run(() => bridge.Value.m.Invoke(bridge.Value.o, new object[] { arg })).Wait();
+                    break;
+                case "pick":
+                    Ui.Run(() =>
+                    {
+                        var chooser = StandInSystem.StartedActivities.LastOrDefault(a => a.RequestCode >= 0);
+                        if (chooser == null)
+                            error = "no file chooser";
+                        else
+                            _instrumentation.CallActivityOnActivityResult(Activity, chooser.RequestCode, Result.Ok,
+                                new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse("file://" + System.IO.Path.GetFullPath(arg))));
+                    });
+                    break;
                 case "screen":
                 case "":
                     break;

@@ -36,6 +36,12 @@ namespace Tenant
             _listener.Prefixes.Add(BaseUrl + "/");
         }
 
+        // The server forgets every session, as when they time out.
+        public void ExpireSessions()
+        {
+            lock (_sessions) _sessions.Clear();
+        }
+
         public TenantServer Start()
         {
             _listener.Start();

@@ -143,9 +143,21 @@ namespace welviRel.Controls
         /// <summary>
         /// No URL counts as the session-timeout page yet.
         /// </summary>
+        static bool IsTenantPage(string url, string path)
+        {
+            return Helpers.StringHelper.HasValue(path) && url != null
+                && url.Split('?')[0].Equals(IC.BaseHostUrl + path, StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool SessionTimeout(string url)
         {
-            return false;
+            // The tenant's timeout page signs the user out, as a timeout does.
+            if (!IsTenantPage(url, ((Models.ApplicationSettings)Services.MetadataService.AppSettings).sessionTimeoutURL))
+            {
+                return false;
+            }
+            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(IC.MC, "TimedOut"));
+            return true;
         }
 
         /// <summary>
@@ -153,7 +165,7 @@ namespace welviRel.Controls
         /// </summary>
         public static bool CheckErrorState(string url)
         {
-            return false;
+            return IsTenantPage(url, ((Models.ApplicationSettings)Services.MetadataService.AppSettings).errorPageURL);
         }
 
         /// <summary>
@@ -161,7 +173,9 @@ namespace welviRel.Controls
         /// </summary>
         public static bool RedirectToExternal(string url)
         {
-            return false;
+            // Web pages on any other host open in another app.
+            return System.Uri.TryCreate(url, UriKind.Absolute, out var uri) && (uri.Scheme == "http" || uri.Scheme == "https")
+                && !string.Equals(uri.Authority, new System.Uri(IC.BaseHostUrl).Authority, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

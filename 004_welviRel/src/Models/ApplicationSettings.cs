@@ -117,6 +117,10 @@ namespace welviRel.Models
         public string tabBarSelectedBackColor { get; set; }
         public string drawerBackImage { get; set; }
 
+        // The tenant's pages that mean the session has ended, or that the address is wrong
+        public string sessionTimeoutURL { get; set; }
+        public string errorPageURL { get; set; }
+
         // Hosts the user can switch to
         public List<HostInfo> HostOverrideList { get; set; } = new List<HostInfo>();
 

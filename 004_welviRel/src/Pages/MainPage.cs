@@ -73,6 +73,7 @@ namespace welviRel.Pages
 			_webView.RegisterTopLevelUrls(MainMenuPage.Instance.MenuUrls);
 
 			MessagingCenter.Subscribe<MC>(IC.MC, "LoginStateChanged", OnLoginStateChanged);
+			MessagingCenter.Subscribe<MC>(IC.MC, "TimedOut", OnTimedOut);
 		}
 
 		protected override void OnAppearing()
@@ -813,6 +814,24 @@ namespace welviRel.Pages
 				var url = e.Url.Split('&')[0];
 				MainMenuPage.Instance.SelectMenuByUrl(url);
 			}
+		}
+
+		/// <summary>
+		/// A timeout signs the user out as logging out does, without asking.
+		/// </summary>
+		private void OnTimedOut(MC sender)
+		{
+			if (!_loginResult.IsAuthenticated)
+			{
+				return;
+			}
+			if (_menuView != null)
+			{
+				_mainLayout.Children.Clear();
+			}
+			_loginResult.LogoutUser("session timed out");
+			_securityVeil.IsVisible = true;
+			IC.ClearFirstRun();
 		}
 
 		private void OnLoginStateChanged(MC sender)
