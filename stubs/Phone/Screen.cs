@@ -125,7 +125,8 @@ namespace Phone
                     _fields.Add((name, value => entry.Text = value));
                     return;
                 case Button button:
-                    Tappable(sb, button.Text, () => button.SendClicked());
+                    if (!string.IsNullOrEmpty(button.Text))
+                        Tappable(sb, button.Text, () => button.SendClicked());
                     return;
                 case ListView list:
                     DrawList(list, sb);
@@ -186,9 +187,23 @@ namespace Phone
             {
                 var index = i;
                 sb.Append(i == tabs.SelectedIndex ? $" |*{segments[i].Text}*" : $" | {segments[i].Text}");
-                _tappables.Add((segments[i].Text, () => tabs.SelectedIndex = index));
+                var overlay = OverlayOn(tabs, index, segments.Count);
+                _tappables.Add((segments[i].Text, overlay != null ? (Action)(() => overlay.SendClicked()) : () => tabs.SelectedIndex = index));
             }
             sb.AppendLine(" |");
+        }
+
+        // A text-less button laid over the tabs in the same grid cell takes the taps on the
+        // segments it covers: the last one when it sits at the end, the first at the start.
+        static Button OverlayOn(View tabs, int index, int count)
+        {
+            if (!(tabs.Parent is Grid grid))
+                return null;
+            return grid.Children.Skip(grid.Children.IndexOf(tabs) + 1).OfType<Button>().LastOrDefault(b =>
+                b.IsVisible && string.IsNullOrEmpty(b.Text) && Grid.GetRow(b) == Grid.GetRow(tabs) && Grid.GetColumn(b) == Grid.GetColumn(tabs)
+                && (b.HorizontalOptions.Alignment == LayoutAlignment.Fill
+                    || (b.HorizontalOptions.Alignment == LayoutAlignment.End && index == count - 1)
+                    || (b.HorizontalOptions.Alignment == LayoutAlignment.Start && index == 0)));
         }
 
         void DrawNative(AView view, StringBuilder sb)

@@ -1,9 +1,10 @@
+using System.Linq;
 using Xamarin.Forms;
 
 namespace welviRel.Pages.Views
 {
     /// <summary>
-    /// The slide-out list of the menu entries that do not fit on a phone's side bar.
+    /// The entries that the phone bar has no room for, slid out above it.
     /// </summary>
     public class PhoneMenuMoreSliderView : ContentView
     {
@@ -12,6 +13,15 @@ namespace welviRel.Pages.Views
         public PhoneMenuMoreSliderView(MenuViewHelper menuViewHelper)
         {
             _menuViewHelper = menuViewHelper;
+            Content = new StackLayout
+            {
+                Spacing = 0,
+                BackgroundColor = IC.BarBackgroundColor
+            };
+            foreach (var item in menuViewHelper.PhoneMoreItems)
+            {
+                ((StackLayout)Content).Children.Add(menuViewHelper.MenuButton(item, true));
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xamarin.Forms;
 
 namespace welviRel.Pages.Views
@@ -12,6 +13,16 @@ namespace welviRel.Pages.Views
         public PhoneMenuView(MenuViewHelper menuViewHelper)
         {
             _menuViewHelper = menuViewHelper;
+            var bar = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 0, BackgroundColor = IC.BarBackgroundColor };
+            foreach (var item in menuViewHelper.PhoneBarItems)
+            {
+                bar.Children.Add(menuViewHelper.MenuButton(item, false));
+            }
+            if (menuViewHelper.PhoneBarHasMore)
+            {
+                bar.Children.Add(menuViewHelper.MoreButton());
+            }
+            Content = bar;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xamarin.Forms;
 
 namespace welviRel.Pages.Views
@@ -12,6 +13,12 @@ namespace welviRel.Pages.Views
         public TabletMenuView(MenuViewHelper menuViewHelper)
         {
             _menuViewHelper = menuViewHelper;
+            var list = new StackLayout { Spacing = 0, WidthRequest = 220, BackgroundColor = IC.BarBackgroundColor };
+            foreach (var item in menuViewHelper.MenuItems)
+            {
+                list.Children.Add(menuViewHelper.MenuButton(item, false));
+            }
+            Content = list;
         }
     }
 }

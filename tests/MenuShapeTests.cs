@@ -1,0 +1,45 @@
+using Xunit;
+
+namespace Tests
+{
+    public class MenuShapeTests
+    {
+        [Fact]
+        public void ATabBarTenantGetsFiveSegmentsMoreAndNoDrawer()
+        {
+            using (var tenant = PhoneSession.Tenant("tabbar"))
+            using (var phone = new PhoneSession(tenant.BaseUrl))
+            {
+                var screen = SignInTests.SignIn(phone, "anna", "tulip42");
+                Assert.Contains("tabs: |*Home* | News | Events | Ferries | More |", screen);
+                Assert.Contains("\"News today\"", phone.Do("tap News"));
+                Assert.Contains("tabs: | Home |*News* |", phone.Screen);
+                Assert.Contains("[Weather]\n[Shops]\n[Contacts]\n[Log out]\n[Cancel]", phone.Do("tap More").Replace("\r", ""));
+                screen = phone.Do("tap Contacts");
+                Assert.Contains("\"Contacts today\"", screen);
+                Assert.Contains("|*More* |", screen);
+                Assert.Contains("tabs: | Home | News |*Events* |", phone.Do("link /m/events"));
+                Assert.DoesNotContain("--- drawer ---", phone.Do("menu"));
+            }
+        }
+
+        [Fact]
+        public void ASideBarTenantGetsAPhoneBarAndASlider()
+        {
+            using (var tenant = PhoneSession.Tenant("sidebar"))
+            using (var phone = new PhoneSession(tenant.BaseUrl))
+            {
+                var screen = SignInTests.SignIn(phone, "anna", "tulip42");
+                Assert.Contains("\"Home today\"\n[Home]\n[News]\n[Events]\n[More]", screen.Replace("\r", ""));
+                Assert.Contains("\"News today\"", phone.Do("tap News"));
+                Assert.Contains("\"News today\"\n[Ferries]\n[Log out]\n[Home]", phone.Do("tap More").Replace("\r", ""));
+                screen = phone.Do("tap Ferries");
+                Assert.Contains("\"Ferries today\"", screen);
+                Assert.DoesNotContain("[Log out]", screen);
+                phone.Do("tap More");
+                Assert.Contains("Do you want to log out?", phone.Do("tap Log out"));
+                Assert.Contains("[Sign in]", phone.Do("tap Yes"));
+            }
+        }
+    }
+}
