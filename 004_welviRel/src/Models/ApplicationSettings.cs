@@ -126,9 +126,13 @@ namespace welviRel.Models
 
         IEnumerable<HostInfo> IXApplicationSettings.HostOverrideList => HostOverrideList;
 
+        /// <summary>
+        /// A host after the first replaces the base host; 0 goes back to the app's own host.
+        /// </summary>
         public void SetSelectedHostListIndex(int index)
         {
             _selectedHostListIndex = index;
+            baseHostURL = index > 0 && HostOverrideList != null && index < HostOverrideList.Count ? HostOverrideList[index].Url : null;
         }
 
         public int GetSelectedHostListIndex()

@@ -72,7 +72,9 @@ namespace welviRel.library.Droid.Dependencies
 
         public void InitTimer(int interval, EventHandler e, bool autoReset)
         {
-            throw new NotImplementedException();
+            _interval = TimeSpan.FromMilliseconds(interval);
+            _timer = new System.Timers.Timer(interval) { AutoReset = autoReset };
+            _timer.Elapsed += (s, args) => e(s, args);
         }
 
         public void StartTimer()
