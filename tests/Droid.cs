@@ -15,6 +15,7 @@ namespace Tests
             var home = Path.Combine(Path.GetTempPath(), "solsator-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
+            Android.App.StandInSystem.InstallPackage("com.solsator.droid", "1.0", 1);
             Xamarin.Forms.Forms.Init(new SolsaTor.Droid.MainActivity(), null);
             FreshIOC.Container.Register<IXApplicationSettings, ApplicationSettings>();
             return true;

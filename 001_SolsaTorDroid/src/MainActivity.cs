@@ -42,6 +42,7 @@ namespace SolsaTor.Droid
             // Forms flags only take effect if set before Forms.Init.
             Xamarin.Forms.Forms.SetFlags("FastRenderers_Experimental");
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
+            DependencyService.Get<welviRel.Dependencies.IPlatformService>().InitializePush(this, new CustomPushHandler());
 
             // Forms.Context is only usable after Forms.Init above.
             welviRel.library.Droid.EnvironmentInit.Init(global::Xamarin.Forms.Forms.Context, savedInstanceState);

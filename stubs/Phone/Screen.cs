@@ -266,6 +266,13 @@ namespace Phone
                     else
                         System.Threading.Tasks.Task.Run(() => bridge.Value.m.Invoke(bridge.Value.o, new object[] { arg })).Wait();
                     break;
+                case "push":
+                    // A message arrives from Firebase, on its own thread: TITLE|BODY, or key=value pairs.
+                    var data = arg.Contains("=")
+                        ? arg.Split(' ').Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => (object)(p.Length > 1 ? p[1] : ""))
+                        : new Dictionary<string, object> { ["twi_title"] = arg.Split('|')[0], ["twi_body"] = arg.Contains("|") ? arg.Substring(arg.IndexOf('|') + 1) : "" };
+                    System.Threading.Tasks.Task.Run(() => Plugin.PushNotification.PushNotificationManager.ReceiveMessage(data)).Wait();
+                    break;
                 case "pick":
                     Ui.Run(() =>
                     {
