@@ -14,19 +14,22 @@ namespace Tests
     {
         readonly Process _process;
 
-        public string Data { get; } = Path.Combine(Path.GetTempPath(), "solsator-phone-" + Guid.NewGuid().ToString("N"));
+        public string Data { get; }
         public string Screen { get; private set; }
         public readonly StringBuilder Errors = new StringBuilder();
         public string Log => File.ReadAllText(Path.Combine(Data, "log.txt"));
 
-        public PhoneSession(string baseHostUrl, Action<string> beforeLaunch = null)
+        public PhoneSession(string baseHostUrl, Action<string> beforeLaunch = null, string data = null, bool fingerprint = true)
         {
+            Data = data ?? Path.Combine(Path.GetTempPath(), "solsator-phone-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Data);
             beforeLaunch?.Invoke(Data);
             var phone = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "Phone", "bin"));
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
             foreach (var arg in new[] { Path.Combine(phone, "Phone.dll"), "--data", Data, "--log", Path.Combine(Data, "log.txt"), "baseHostUrl=" + baseHostUrl })
                 start.ArgumentList.Add(arg);
+            if (!fingerprint)
+                start.ArgumentList.Add("--no-fingerprint");
             _process = Process.Start(start);
             _process.ErrorDataReceived += (s, e) => { lock (Errors) Errors.AppendLine(e.Data); };
             _process.BeginErrorReadLine();

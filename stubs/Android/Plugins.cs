@@ -3,6 +3,8 @@
 // FFImageLoading). Each keeps what it is given; the push plugin takes messages from the stand-in
 // phone as Firebase messaging would hand them over.
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
@@ -159,21 +161,43 @@ namespace Plugin.CurrentActivity
 
 namespace Plugin.Fingerprint
 {
-    public static class CrossFingerprint
+    // The phone's fingerprint sensor, which the stand-in phone's `finger ok|fail` touches.
+    public static class FingerprintSensor
     {
-        static Func<Activity> _activityResolver;
-        static Type _dialogFragmentType = typeof(Dialog.FingerprintDialogFragment);
+        static TaskCompletionSource<bool> _touch;
 
-        // Where the plugin finds the activity that shows its prompt.
-        public static void SetCurrentActivityResolver(Func<Activity> resolver) => _activityResolver = resolver;
+        // Whether a fingerprint is enrolled on the phone.
+        public static bool Enrolled { get; set; } = true;
 
-        // The fragment type the plugin shows its prompt with.
-        public static void SetDialogFragmentType<TFragment>() where TFragment : Dialog.FingerprintDialogFragment =>
-            _dialogFragmentType = typeof(TFragment);
+        public static bool Waiting => _touch != null;
 
-        internal static Activity CurrentActivity => _activityResolver?.Invoke();
+        public static void Touch(bool matches) => Interlocked.Exchange(ref _touch, null)?.TrySetResult(matches);
 
-        internal static Type DialogFragmentType => _dialogFragmentType;
+        internal static Task<bool> NextTouch() => (_touch = new TaskCompletionSource<bool>()).Task;
+    }
+
+    // The prompt as the plugin shows it on Android: the app's dialog fragment in a dialog on the
+    // current activity, until the sensor is touched.
+    sealed class AndroidFingerprint : Abstractions.IFingerprint
+    {
+        public Task<bool> IsAvailableAsync() => Task.FromResult(FingerprintSensor.Enrolled);
+
+        public async Task<Abstractions.FingerprintAuthenticationResult> AuthenticateAsync(string reason)
+        {
+            var activity = (Activity)CrossFingerprint.CurrentActivityResolver?.Invoke();
+            var fragment = (Dialog.FingerprintDialogFragment)Activator.CreateInstance(CrossFingerprint.DialogFragmentType ?? typeof(Dialog.FingerprintDialogFragment));
+            var content = fragment.OnCreateView(null, new Android.Widget.FrameLayout(activity), null) as ViewGroup ?? new Android.Widget.FrameLayout(activity);
+            content.AddView(new Android.Widget.TextView(activity) { Text = reason });
+            content.AddView(new Android.Widget.TextView(activity) { Text = "Touch the fingerprint sensor" });
+            var dialog = new Android.App.Dialog(activity);
+            dialog.SetContentView(content);
+            dialog.Show();
+            var matches = await FingerprintSensor.NextTouch();
+            dialog.Hide();
+            return new Abstractions.FingerprintAuthenticationResult { Authenticated = matches };
+        }
+
+        internal static void Install() => CrossFingerprint.Current = CrossFingerprint.Current ?? new AndroidFingerprint();
     }
 }
 

@@ -55,6 +55,7 @@ namespace Xamarin.Forms
                 _registered = true;
                 Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             }
+            Plugin.Fingerprint.AndroidFingerprint.Install();
             IsInitialized = true;
         }
     }

@@ -1,7 +1,9 @@
 // Stand-in for Xamarin.Essentials (the served 1.8.1 build throws for every call this code
 // makes): Preferences, SecureStorage and DeviceDisplay, with only the calls that welviRel and
-// welviRel.Droid make. Values live in memory for the life of the process. Platform, the
-// Android-only part, stands in stubs/Android.
+// welviRel.Droid make. Preferences live in memory for the life of the process, SecureStorage in
+// a file in the app's home folder. Platform, the Android-only part, stands in stubs/Android.
+using System;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 
@@ -18,11 +20,24 @@ namespace Xamarin.Essentials
 
     public static class SecureStorage
     {
-        static readonly ConcurrentDictionary<string, string> _values = new ConcurrentDictionary<string, string>();
+        // Kept on the phone, in the app's home folder, so it outlives the app's process.
+        static string File => System.IO.Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? ".", ".securestorage.json");
+        static readonly object Gate = new object();
+
+        static Dictionary<string, string> Load() => System.IO.File.Exists(File)
+            ? Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(System.IO.File.ReadAllText(File))
+            : new Dictionary<string, string>();
+
+        static void Save(Dictionary<string, string> values) => System.IO.File.WriteAllText(File, Newtonsoft.Json.JsonConvert.SerializeObject(values));
 
         public static Task SetAsync(string key, string value)
         {
-            _values[key] = value;
+            lock (Gate)
+            {
+                var values = Load();
+                values[key] = value;
+                Save(values);
+            }
             return Task.CompletedTask;
         }
 
@@ -31,11 +46,23 @@ namespace Xamarin.Essentials
         /// </summary>
         public static Task<string> GetAsync(string key)
         {
-            _values.TryGetValue(key, out var value);
-            return Task.FromResult(value);
+            lock (Gate)
+            {
+                Load().TryGetValue(key, out var value);
+                return Task.FromResult(value);
+            }
         }
 
-        public static bool Remove(string key) => _values.TryRemove(key, out _);
+        public static bool Remove(string key)
+        {
+            lock (Gate)
+            {
+                var values = Load();
+                var removed = values.Remove(key);
+                Save(values);
+                return removed;
+            }
+        }
     }
 
     public struct DisplayInfo

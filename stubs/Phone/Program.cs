@@ -1,7 +1,8 @@
-// The stand-in phone as a program: `Phone [--data DIR] [--log FILE] [key=value ...]` launches the
-// app with those launch Intent extras, then takes one command a line from standard input (tap
-// TEXT, type FIELD TEXT, back, menu, pause, resume, screen, quit) and prints the screen after
-// each, ending with "=====".
+// The stand-in phone as a program: `Phone [--data DIR] [--log FILE] [--no-fingerprint]
+// [key=value ...]` launches the app with those launch Intent extras, then takes one command a
+// line from standard input (tap TEXT, type FIELD TEXT, back, menu, pause, resume, link URL,
+// js JSON, push TITLE|BODY, finger ok|fail, pick FILE, screen, quit) and prints the screen
+// after each, ending with "=====".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,8 @@ namespace Phone
             {
                 if (args[i] == "--data")
                     data = args[++i];
+                else if (args[i] == "--no-fingerprint")
+                    Plugin.Fingerprint.FingerprintSensor.Enrolled = false;
                 else if (args[i] == "--log")
                     Android.Util.Log.Writer = new StreamWriter(args[++i], true) { AutoFlush = true };
                 else if (args[i].Contains("="))

@@ -273,6 +273,12 @@ namespace Phone
                         : new Dictionary<string, object> { ["twi_title"] = arg.Split('|')[0], ["twi_body"] = arg.Contains("|") ? arg.Substring(arg.IndexOf('|') + 1) : "" };
                     System.Threading.Tasks.Task.Run(() => Plugin.PushNotification.PushNotificationManager.ReceiveMessage(data)).Wait();
                     break;
+                case "finger":
+                    if (!Plugin.Fingerprint.FingerprintSensor.Waiting)
+                        error = "nothing asks for a fingerprint";
+                    else
+                        Plugin.Fingerprint.FingerprintSensor.Touch(arg == "ok");
+                    break;
                 case "pick":
                     Ui.Run(() =>
                     {

@@ -26,6 +26,7 @@ namespace welviRel.Models
         {
             Log.d("LR", $"LogoutUser: {reason}");
             IsAuthenticated = false;
+            Pages.LoginPage.LogoutInProgressOrSkipShowTouchId = true;
             MessagingCenter.Send(IC.MC, "LoginStateChanged");
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using Plugin.Fingerprint;
 using welviRel.Controls;
 using welviRel.Helpers;
 using welviRel.Services;
@@ -57,26 +59,68 @@ namespace welviRel.Pages
             _postStartup?.Invoke(_layout);
         }
 
-        async void SignIn()
+        /// <summary>
+        /// The account kept after a password sign-in, for the fingerprint sign-in.
+        /// </summary>
+        public static string AccountServiceId => $"{IC.ApplicationPrefix}.account";
+
+        bool _touchIdAsked;
+
+        protected override async void OnAppearing()
         {
-            if (LoginInProgress)
+            base.OnAppearing();
+            if (!_showTouchId || _touchIdAsked)
             {
                 return;
             }
+            _touchIdAsked = true;
+            var account = await SecureStorageAccountStore.FindAccount(AccountServiceId);
+            if (account == null)
+            {
+                return;
+            }
+            if (!await CrossFingerprint.Current.IsAvailableAsync())
+            {
+                _message.Text = ParseHelper.GetMsgOrDefault(MsgId.FingerPrintNotSet);
+                return;
+            }
+            var result = await CrossFingerprint.Current.AuthenticateAsync($"Sign in as {account.Username}");
+            if (result.Authenticated)
+            {
+                await SignIn(account.Username, account.Password, false);
+            }
+        }
+
+        void SignIn()
+        {
             if (!StringHelper.HasValue(_username.Text) || !StringHelper.HasValue(_password.Text))
             {
                 _message.Text = ParseHelper.GetMsgOrDefault(MsgId.UserPassReq);
                 return;
             }
+            SignIn(_username.Text.Trim(), _password.Text, true).NoWarning();
+        }
+
+        async Task SignIn(string username, string password, bool keepAccount)
+        {
+            if (LoginInProgress)
+            {
+                return;
+            }
             LoginInProgress = true;
             _message.Text = null;
-            var error = await LoginService.SignInAsync(_username.Text.Trim(), _password.Text);
+            var error = await LoginService.SignInAsync(username, password);
             if (error != null)
             {
                 LoginInProgress = false;
                 _message.Text = error;
                 return;
             }
+            if (keepAccount)
+            {
+                await SecureStorageAccountStore.SaveAsync(new UserAccount(username, password), AccountServiceId);
+            }
+            LogoutInProgressOrSkipShowTouchId = false;
             MainDrawerPage.Instance.LoadMenu();
             _preStartup?.Invoke(_layout);
             await Navigation.PopModalAsync(false);
