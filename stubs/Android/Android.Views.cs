@@ -90,6 +90,9 @@ namespace Android.Views
             Parent?.RequestDisallowInterceptTouchEvent(disallowIntercept);
         }
 
+        // Places the view in its parent, as the platform's layout pass does; it lays out with OnLayout.
+        public void Layout(int l, int t, int r, int b) => OnLayout(true, l, t, r, b);
+
         protected virtual void OnLayout(bool changed, int l, int t, int r, int b) { }
 
         public override View FindViewById(int id)

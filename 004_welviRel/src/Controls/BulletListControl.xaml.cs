@@ -133,6 +133,8 @@ namespace welviRel.Controls
                 case 1: // Numbered top-level entry
                     // Raised before use so the first main point reads "1.".
                     level1++;
+                    // Each main point's sub-points start again at "a.".
+                    level2 = 0;
                     // The number sits in column 0 and the text spans columns 1 and 2; the right
                     // and bottom bounds are exclusive.
                     grid.Children.Add(new Label { Text = $"{level1}.", TextColor = FormattingSpec.TextColor, FontSize = FormattingSpec.TextFontSize, FontAttributes = FontAttributes.None, FontFamily = myFontFamily }, 0, 1, rows, rows + 1);
