@@ -30,6 +30,7 @@ using Platform = Xamarin.Forms.Platform.Android.Platform;
 namespace Tests
 {
     // Parts of welviRel that nothing in the app calls yet, each called as its users would.
+    [Collection("App")]
     public class LibraryPartsTests
     {
 #pragma warning disable CS0618 // Forms.Context: the activity that ran Forms.Init
