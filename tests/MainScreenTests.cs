@@ -40,10 +40,16 @@ namespace Tests
             {
                 Assert.Contains("== Harbour today ==", phone.Do("js {\"command\":\"set_title\",\"parameters\":\"Harbour today\"}"));
                 Assert.Contains("== Home ==", phone.Do("js {\"command\":\"reset_title\"}"));
+                phone.Do("js {\"command\":\"set_back_button\",\"parameters\":\"{\\\"text\\\":\\\"Back\\\"}\"}");
+                Assert.Contains("[Back]", phone.Do("link /m/article"));
+                Assert.Contains("\"Welcome home\"", phone.Do("tap Back"));
+                Assert.DoesNotContain("[Back]", phone.Screen);
+                Assert.Contains("== Home ==", phone.Do("js {\"command\":\"set_nav_text_color\",\"parameters\":\"#ff0000\"}"));
                 Assert.Contains("== Home ==", phone.Do("js {\"command\":\"fly\"}"));
                 Assert.Contains("== Home ==", phone.Do("js not json"));
                 Assert.Contains("command fly not recognized", phone.Log);
                 Assert.Contains("error parsing [not json]", phone.Log);
+                Assert.DoesNotContain("error parsing color", phone.Log);
             }
         }
 

@@ -19,6 +19,9 @@ namespace Tests
                 Assert.Contains("\"Contacts today\"", screen);
                 Assert.Contains("|*More* |", screen);
                 Assert.Contains("tabs: | Home | News |*Events* |", phone.Do("link /m/events"));
+                Assert.DoesNotContain("tabs:", phone.Do("js {\"command\":\"tabbar_visibility\",\"parameters\":\"hide\"}"));
+                Assert.Contains("tabs:", phone.Do("js {\"command\":\"tabbar_visibility\",\"parameters\":\"show\"}"));
+                Assert.Contains("\"Ferries today\"", phone.Do("js {\"command\":\"tabbar_select\",\"parameters\":\"3\"}"));
                 Assert.DoesNotContain("--- drawer ---", phone.Do("menu"));
             }
         }

@@ -12,7 +12,8 @@ namespace Phone
         static int _inFlight;
         static readonly Network Instance = new Network();
 
-        public static bool Busy => Volatile.Read(ref _inFlight) > 0;
+        // A request in flight, or work queued for the thread pool (where a request starts).
+        public static bool Busy => Volatile.Read(ref _inFlight) > 0 || ThreadPool.PendingWorkItemCount > 0;
 
         public static void Watch() => DiagnosticListener.AllListeners.Subscribe(Instance);
 
