@@ -6,15 +6,14 @@ using welviRel.Services;
 
 namespace Tests
 {
-    // Starts Forms on the stand-in Android once per test run, as MainActivity does, so that
+    // Starts Forms on the stand-in phone once per test run, as MainActivity does, so that
     // DependencyService serves the app's registered Droid classes and FreshIOC its settings.
     public static class Droid
     {
         static readonly Lazy<bool> Started = new Lazy<bool>(() =>
         {
-            var home = Path.Combine(Path.GetTempPath(), "solsator-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
+            // The stand-in phone gives the app its data folder (HOME) and its screen.
+            _ = new Phone.StandInPhone(Path.Combine(Path.GetTempPath(), "solsator-tests-" + Guid.NewGuid().ToString("N")));
             Android.App.StandInSystem.InstallPackage("com.solsator.droid", "1.0", 1);
             Xamarin.Forms.Forms.Init(new SolsaTor.Droid.MainActivity(), null);
             FreshIOC.Container.Register<IXApplicationSettings, ApplicationSettings>();

@@ -18,7 +18,6 @@ using welviRel.Dependencies;
 using welviRel.Helpers;
 using welviRel.library.Droid;
 using welviRel.library.Droid.Controls;
-using welviRel.library.Droid.Renderers;
 using welviRel.Models;
 using welviRel.ViewModels;
 using Xamarin.Essentials;
@@ -151,18 +150,17 @@ namespace Tests
                 File.WriteAllBytes(Path.Combine(resources, "drawable", "wide.png"), wide.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             var before = StandInSystem.ResourcesFolder;
             StandInSystem.ResourcesFolder = resources;
-            DeviceDisplay.MainDisplayInfo = new DisplayInfo(1080, 1920, 3);
             try
             {
-                // 24 x 24 pixels, three to a 1080 pixel side: 360 x 360.
+                // 24 x 24 pixels, two to the phone's 1080 pixel side: 540 x 540.
                 using (var tenant = PhoneSession.Tenant())
                 {
-                    var home = images.DownloadImageWithData(tenant.BaseUrl + "/images/home.png", 3, true);
-                    Assert.Equal((360f, 360f), (home.Width, home.Height));
-                    Assert.Equal(360, SKBitmap.Decode(home.Data).Width);
-                    Assert.Null(images.DownloadImageWithData(tenant.BaseUrl + "/images/none.png", 3, true).Data);
+                    var home = images.DownloadImageWithData(tenant.BaseUrl + "/images/home.png", 2, true);
+                    Assert.Equal((540f, 540f), (home.Width, home.Height));
+                    Assert.Equal(540, SKBitmap.Decode(home.Data).Width);
+                    Assert.Null(images.DownloadImageWithData(tenant.BaseUrl + "/images/none.png", 2, true).Data);
                     tenant.Dispose();
-                    var again = images.DownloadImageWithData(tenant.BaseUrl + "/images/home.png", 3, true);
+                    var again = images.DownloadImageWithData(tenant.BaseUrl + "/images/home.png", 2, true);
                     Assert.Equal(home.Data, again.Data);
                 }
                 var resized = images.DownloadResizeImageWithAspectRatio("http://127.0.0.1:1/img/Wide.png", 20, 50);
@@ -228,28 +226,6 @@ namespace Tests
             scroller.AddView(web);
             web.DispatchTouchEvent(new MotionEvent());
             Assert.True(scroller.DisallowsInterceptTouchEvent);
-        }
-
-        [Fact]
-        public void TabBarAppsLoseTheDrawerIcon()
-        {
-            var toolbar = new AndroidX.AppCompat.Widget.Toolbar(Main) { Id = SolsaTor.Droid.Resource.Id.toolbar, NavigationIcon = new ColorDrawable(AColor.Transparent) };
-            ((ViewGroup)Main.Window.DecorView).AddView(toolbar);
-            var drawer = Assert.IsType<NoDrawerIconRenderer>(Platform.CreateRendererWithContext(new ContentMasterPage(), Main));
-            try
-            {
-                IC.TabBarApp = false;
-                drawer.Layout(0, 0, 1080, 1920);
-                Assert.NotNull(toolbar.NavigationIcon);
-                IC.TabBarApp = true;
-                drawer.Layout(0, 0, 1080, 1920);
-                Assert.Null(toolbar.NavigationIcon);
-            }
-            finally
-            {
-                IC.TabBarApp = false;
-                ((ViewGroup)Main.Window.DecorView).RemoveView(toolbar);
-            }
         }
 
         [Fact]

@@ -26,8 +26,22 @@ namespace Tests
             }
         }
 
+        [Theory]
+        [InlineData("drawer", true)]
+        [InlineData("tabbar", false)]
+        public void TabBarAppsLoseTheDrawerIcon(string tenantName, bool icon)
+        {
+            using (var tenant = PhoneSession.Tenant(tenantName))
+            using (var phone = new PhoneSession(tenant.BaseUrl))
+            {
+                var screen = SignInTests.SignIn(phone, "anna", "tulip42");
+                Assert.Contains("== Home ==", screen);
+                Assert.Equal(icon, screen.Contains("[≡] == Home =="));
+            }
+        }
+
         [Fact]
-        public void ASideBarTenantGetsAPhoneBarAndASlider()
+        public void ASideBarTenantGetsAPhoneBarAndASliderOrATabletList()
         {
             using (var tenant = PhoneSession.Tenant("sidebar"))
             using (var phone = new PhoneSession(tenant.BaseUrl))
@@ -42,6 +56,14 @@ namespace Tests
                 phone.Do("tap More");
                 Assert.Contains("Do you want to log out?", phone.Do("tap Log out"));
                 Assert.Contains("[Sign in]", phone.Do("tap Yes"));
+            }
+            using (var tenant = PhoneSession.Tenant("sidebar"))
+            using (var phone = new PhoneSession(tenant.BaseUrl, tablet: true))
+            {
+                // A tablet lists every entry left of the page.
+                var screen = SignInTests.SignIn(phone, "anna", "tulip42");
+                Assert.Contains("== Home ==\n[Home]\n[News]\n[Events]\n[Ferries]\n[Log out]\nweb: ", screen.Replace("\r", ""));
+                Assert.Contains("\"Events today\"", phone.Do("tap Events"));
             }
         }
     }

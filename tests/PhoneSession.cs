@@ -19,7 +19,7 @@ namespace Tests
         public readonly StringBuilder Errors = new StringBuilder();
         public string Log => File.ReadAllText(Path.Combine(Data, "log.txt"));
 
-        public PhoneSession(string baseHostUrl, Action<string> beforeLaunch = null, string data = null, bool fingerprint = true)
+        public PhoneSession(string baseHostUrl, Action<string> beforeLaunch = null, string data = null, bool fingerprint = true, bool tablet = false)
         {
             Data = data ?? Path.Combine(Path.GetTempPath(), "solsator-phone-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Data);
@@ -30,6 +30,8 @@ namespace Tests
                 start.ArgumentList.Add(arg);
             if (!fingerprint)
                 start.ArgumentList.Add("--no-fingerprint");
+            if (tablet)
+                start.ArgumentList.Add("--tablet");
             _process = Process.Start(start);
             _process.ErrorDataReceived += (s, e) => { lock (Errors) Errors.AppendLine(e.Data); };
             _process.BeginErrorReadLine();

@@ -1,8 +1,12 @@
-// Stand-in for the phone: Android.Views (View, ViewGroup, Window and the flags 001 and 005 use).
+// Stand-in for the phone: Android.Views (View, ViewGroup, Window, the flags 001 and 005 use, and
+// LayoutInflater, which inflates the app's layouts).
 // Views form a real tree (parent, children, ids, layout parameters, padding, background) that
 // the stand-in phone walks to draw the screen as text; nothing is measured or painted.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Graphics.Drawables;
 
@@ -248,5 +252,28 @@ namespace Android.Views
         public Context Context { get; }
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
+
+        // Inflates a layout of the app's: the app's Resource class (aapt's numbering) names the
+        // layout's file in the resources folder and the ids of its views; an element's Java name
+        // is its view's type.
+        public View Inflate(int resource, ViewGroup root)
+        {
+            var r = Context.GetType().Assembly.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
+            var name = r.GetNestedType("Layout").GetFields().First(f => (int)f.GetRawConstantValue() == resource).Name;
+            var view = Create(XElement.Load(Directory.GetFiles(Path.Combine(Android.App.StandInSystem.ResourcesFolder, "layout"), name + ".*").First()), r.GetNestedType("Id"));
+            root?.AddView(view);
+            return root ?? view;
+        }
+
+        View Create(XElement element, Type ids)
+        {
+            var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetType(element.Name.LocalName, true, true), Context);
+            var id = (string)element.Attribute(XName.Get("id", "http://schemas.android.com/apk/res/android"));
+            if (id != null)
+                view.Id = (int)ids.GetField(id.Substring(id.IndexOf('/') + 1)).GetRawConstantValue();
+            foreach (var child in element.Elements())
+                ((ViewGroup)view).AddView(Create(child, ids));
+            return view;
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the phone: the AndroidX types that 001 and 005 reach (AppCompatActivity, Toolbar,
-// DrawerLayout, NotificationCompat.Builder).
+// DrawerLayout, NotificationCompat.Builder) and the drawer icon that the platform gives the toolbar.
 using Android.App;
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -20,6 +20,15 @@ namespace AndroidX.AppCompat.Widget
         public Toolbar(Context context) : base(context) { }
 
         public Drawable NavigationIcon { get; set; }
+    }
+}
+
+namespace AndroidX.AppCompat.Graphics.Drawable
+{
+    // The drawer icon that a drawer toggle puts on the toolbar.
+    public class DrawerArrowDrawable : global::Android.Graphics.Drawables.Drawable
+    {
+        public DrawerArrowDrawable(Context context) { }
     }
 }
 

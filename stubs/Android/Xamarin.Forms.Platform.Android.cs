@@ -2,7 +2,8 @@
 // (FormsAppCompatActivity, the renderer base classes, Platform's renderer calls, ColorExtensions)
 // and the UI-thread posting that the platform services, timers and WebView use. A renderer is
 // made through Registrar for an element's type, as on a phone; the built-in renderers here make
-// their native control and nothing more (they neither measure nor draw).
+// their native control and nothing more (they neither measure nor draw). The activity inflates
+// its toolbar, which the drawer page's renderer gives the drawer icon.
 using System.Reflection;
 using System;
 using System.Threading;
@@ -69,7 +70,15 @@ namespace Xamarin.Forms.Platform.Android
             Xamarin.Forms.Application.Current = application;
         }
 
-        protected internal override void OnCreate(Bundle savedInstanceState) => base.OnCreate(savedInstanceState);
+        // The toolbar inflated from ToolbarResource: the activity's view, as on a phone.
+        internal global::AndroidX.AppCompat.Widget.Toolbar Toolbar { get; private set; }
+
+        protected internal override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            if (ToolbarResource != 0)
+                Window.SetContentView(Toolbar = (global::AndroidX.AppCompat.Widget.Toolbar)global::Android.Views.LayoutInflater.From(this).Inflate(ToolbarResource, null));
+        }
 
         // The Forms app starts with the activity's first start, sleeps when the activity pauses
         // and resumes when it resumes again.
@@ -289,7 +298,15 @@ namespace Xamarin.Forms.Platform.Android
             Element = element;
         }
 
-        protected override void OnLayout(bool changed, int l, int t, int r, int b) => base.OnLayout(changed, l, t, r, b);
+        // As Forms' drawer toggle does: while the detail shows its navigation bar, the activity's
+        // toolbar carries the drawer icon.
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            base.OnLayout(changed, l, t, r, b);
+            if (Context is FormsAppCompatActivity activity && activity.Toolbar != null)
+                activity.Toolbar.NavigationIcon = ((FlyoutPage)Element).Detail is NavigationPage nav && nav.CurrentPage != null
+                    && NavigationPage.GetHasNavigationBar(nav.CurrentPage) ? new global::AndroidX.AppCompat.Graphics.Drawable.DrawerArrowDrawable(Context) : null;
+        }
     }
 
     public sealed class Platform

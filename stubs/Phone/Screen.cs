@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen and the user's hand: draws what is visible as text (the page,
-// its title, labels, fields, buttons, list items, tabs, toolbar items and web view, then
-// dialogs, alerts, snackbars, notifications and intents sent to other apps on top) and carries
-// out typed commands on what is drawn.
+// its toolbar's icon and title, labels, fields, buttons, list items, tabs, toolbar items and web
+// view, then dialogs, alerts, snackbars, notifications and intents sent to other apps on top) and
+// carries out typed commands on what is drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -97,7 +97,9 @@ namespace Phone
             }
             if ((nav == null || NavigationPage.GetHasNavigationBar(page)) && (!string.IsNullOrEmpty(page.Title) || page.ToolbarItems.Count > 0))
             {
-                sb.AppendLine($"== {page.Title} ==");
+                // The toolbar's navigation icon, when it has one, stands before the title.
+                var icon = nav != null && NativeViews(Activity.Window.DecorView).OfType<AndroidX.AppCompat.Widget.Toolbar>().FirstOrDefault()?.NavigationIcon != null;
+                sb.AppendLine($"{(icon ? "[≡] " : "")}== {page.Title} ==");
                 foreach (var item in page.ToolbarItems)
                     Tappable(sb, item.Text, () => ((IMenuItemController)item).Activate());
             }

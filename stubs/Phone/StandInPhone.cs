@@ -32,8 +32,18 @@ namespace Phone
         readonly List<(string name, Action<string> type)> _fields = new List<(string, Action<string>)>();
         public Activity Activity { get; private set; }
 
-        public StandInPhone(string dataFolder)
+        public StandInPhone(string dataFolder, bool tablet = false)
         {
+            // The phone's screen (a tablet's when asked), as its display metrics and Essentials'
+            // DeviceDisplay give it to the app.
+            var screen = Android.Content.Res.Resources.System.DisplayMetrics;
+            if (tablet)
+            {
+                screen.WidthPixels = 2560;
+                screen.HeightPixels = 1600;
+                screen.Density = 2f;
+            }
+            Xamarin.Essentials.DeviceDisplay.MainDisplayInfo = new Xamarin.Essentials.DisplayInfo(screen.WidthPixels, screen.HeightPixels, screen.Density);
             // The app's private files folder (Environment.SpecialFolder.Personal, which .NET finds
             // as HOME/Documents) is Documents in this folder.
             Network.Watch();
@@ -87,8 +97,8 @@ namespace Phone
             catch (Exception) { return null; }
         }
 
-        // Runs until the app is idle, sending appearing and making renderers as the platform does,
-        // until nothing more changes.
+        // Runs until the app is idle, sending appearing, making renderers and laying them out as the
+        // platform does, until nothing more changes.
         public void Settle()
         {
             for (var i = 0; i < 20; i++)
@@ -132,6 +142,10 @@ namespace Phone
                     Platform.SetRenderer(element, Platform.CreateRendererWithContext(element, Activity));
                     changed = true;
                 }
+                // Android's layout pass places each renderer at its element's bounds, in pixels.
+                var b = element.Bounds;
+                if (Platform.GetRenderer(element).View is Android.Views.ViewGroup view)
+                    view.Layout((int)(b.X * metrics.Density), (int)(b.Y * metrics.Density), (int)(b.Right * metrics.Density), (int)(b.Bottom * metrics.Density));
             }
             return changed;
         }
