@@ -54,6 +54,10 @@ namespace Tests
             var intent = StandInSystem.StartedActivities.Skip(before).Single().Intent;
             Assert.Equal(Android.Content.Intent.ActionView, intent.Action);
             Assert.Equal("https://x.example/map", intent.Data.ToString());
+            // A link ends at its closing quote, whatever the anchor's text holds.
+            var converter = new HtmlLabelConverter();
+            Assert.Equal("https://x.example/p", converter.ProcessString("Read <a href='https://x.example/p'>Jo's list</a>")[1].Link);
+            Assert.Equal("https://x.example/p", converter.ProcessString("<a href=\"https://x.example/p\">A,B</a>")[1].Link);
         }
 
         [Fact]

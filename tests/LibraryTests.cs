@@ -54,6 +54,7 @@ namespace Tests
         {
             Assert.Equal("555-123-4567", "(555) 123 4567".ToPhone());
             Assert.Equal("12345", "12345".ToPhone());
+            Assert.Equal("12125550199", "+1 (212) 555-0199".ToPhone());
             Assert.Equal("a b", "<b>a</b>&nbsp;  b".HtmltoText());
             Assert.Equal(0.125, "12.5%".ConvertToPercentageValue());
             Assert.Equal(0, "lots".ConvertToPercentageValue());
@@ -97,6 +98,12 @@ namespace Tests
             timer.StartTimer();
             SpinWait.SpinUntil(() => Volatile.Read(ref ticks) > 0, 3000);
             Assert.Equal(1, ticks);
+            // Interval and Restart start it again with the same handler, once as autoReset says.
+            timer.Interval = TimeSpan.FromMilliseconds(20);
+            SpinWait.SpinUntil(() => !timer.Enabled, 3000);
+            timer.Restart();
+            SpinWait.SpinUntil(() => !timer.Enabled, 3000);
+            Assert.Equal(3, ticks);
             var counted = 0;
             timer.StartTimer(TimeSpan.FromMilliseconds(20), () => Interlocked.Increment(ref counted) < 3);
             SpinWait.SpinUntil(() => !timer.Enabled, 3000);

@@ -1,7 +1,7 @@
 // Stand-in for the phone: Android.Webkit (WebView, its settings and clients, CookieManager).
 // The WebView keeps its settings, clients, JavaScript interfaces, back list and URL; it fetches
-// nothing yet and runs no JavaScript. CookieManager keeps cookies per host (and domain) for the
-// life of the process.
+// pages as Android.Webkit.Loading.cs says and runs no JavaScript. CookieManager keeps cookies
+// per host (and domain) for the life of the process.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -141,7 +141,7 @@ namespace welviRel.Controls
         }
 
         /// <summary>
-        /// No URL counts as the session-timeout page yet.
+        /// Whether the URL, less its query, is the tenant's page at this path.
         /// </summary>
         static bool IsTenantPage(string url, string path)
         {
@@ -161,7 +161,7 @@ namespace welviRel.Controls
         }
 
         /// <summary>
-        /// No URL counts as an error page yet.
+        /// Whether the URL is the tenant's error page.
         /// </summary>
         public static bool CheckErrorState(string url)
         {
@@ -169,7 +169,7 @@ namespace welviRel.Controls
         }
 
         /// <summary>
-        /// No URL is sent to another app yet.
+        /// Whether the URL is a web page on another host, which opens in another app.
         /// </summary>
         public static bool RedirectToExternal(string url)
         {

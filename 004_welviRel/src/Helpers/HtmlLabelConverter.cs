@@ -69,7 +69,7 @@ namespace welviRel.Helpers
 
                 sections.Add(new StringSection
                 {
-                    Link = Regex.Match(match.Value, "(?<=href=[\\\",\\'])[\\S]+(?=[\\\",\\'])").Value,
+                    Link = Regex.Match(match.Value, "(?<=href=[\\\",\\'])[\\S]+?(?=[\\\"\\'])").Value,
                     Text = Regex.Replace(match.Value, "<.*?>", String.Empty)
                 });
             }

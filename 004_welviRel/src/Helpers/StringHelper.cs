@@ -121,7 +121,7 @@ namespace welviRel.Helpers
             // Every non-digit is dropped first, so "(555) 123 4567" becomes "555-123-4567"; digit
             // strings of other lengths stay unformatted.
             var digitsOnly = Regex.Replace(phone, @"[^\d]", "");
-            var cleanPhone = Regex.Replace(digitsOnly, @"([\d]{3})\.?([\d]{3})\.?([\d]{4})", "$1-$2-$3");
+            var cleanPhone = Regex.Replace(digitsOnly, @"^([\d]{3})\.?([\d]{3})\.?([\d]{4})$", "$1-$2-$3");
             return cleanPhone;
         }
 

@@ -1,4 +1,3 @@
-using System.Linq;
 using Xamarin.Forms;
 
 namespace welviRel.Pages.Views
@@ -8,11 +7,8 @@ namespace welviRel.Pages.Views
     /// </summary>
     public class PhoneMenuMoreSliderView : ContentView
     {
-        readonly MenuViewHelper _menuViewHelper;
-
         public PhoneMenuMoreSliderView(MenuViewHelper menuViewHelper)
         {
-            _menuViewHelper = menuViewHelper;
             Content = new StackLayout
             {
                 Spacing = 0,

@@ -1,4 +1,3 @@
-using System.Linq;
 using Xamarin.Forms;
 
 namespace welviRel.Pages.Views
@@ -8,11 +7,8 @@ namespace welviRel.Pages.Views
     /// </summary>
     public class PhoneMenuView : ContentView
     {
-        readonly MenuViewHelper _menuViewHelper;
-
         public PhoneMenuView(MenuViewHelper menuViewHelper)
         {
-            _menuViewHelper = menuViewHelper;
             var bar = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 0, BackgroundColor = IC.BarBackgroundColor };
             foreach (var item in menuViewHelper.PhoneBarItems)
             {

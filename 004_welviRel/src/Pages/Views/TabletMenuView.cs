@@ -1,4 +1,3 @@
-using System.Linq;
 using Xamarin.Forms;
 
 namespace welviRel.Pages.Views
@@ -8,11 +7,8 @@ namespace welviRel.Pages.Views
     /// </summary>
     public class TabletMenuView : ContentView
     {
-        readonly MenuViewHelper _menuViewHelper;
-
         public TabletMenuView(MenuViewHelper menuViewHelper)
         {
-            _menuViewHelper = menuViewHelper;
             var list = new StackLayout { Spacing = 0, WidthRequest = 220, BackgroundColor = IC.BarBackgroundColor };
             foreach (var item in menuViewHelper.MenuItems)
             {

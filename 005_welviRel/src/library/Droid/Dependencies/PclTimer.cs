@@ -73,6 +73,7 @@ namespace welviRel.library.Droid.Dependencies
         public void InitTimer(int interval, EventHandler e, bool autoReset)
         {
             _interval = TimeSpan.FromMilliseconds(interval);
+            _callback = () => { e(_timer, EventArgs.Empty); return autoReset; };
             _timer = new System.Timers.Timer(interval) { AutoReset = autoReset };
             _timer.Elapsed += (s, args) => e(s, args);
         }
