@@ -12,8 +12,19 @@ namespace Phone
         static int _inFlight;
         static readonly Network Instance = new Network();
 
-        // A request in flight, or work queued for the thread pool (where a request starts).
-        public static bool Busy => Volatile.Read(ref _inFlight) > 0 || ThreadPool.PendingWorkItemCount > 0;
+        // A request in flight, or work queued for or running on the thread pool (where a request
+        // starts and its answer is read).
+        public static bool Busy => Volatile.Read(ref _inFlight) > 0 || ThreadPool.PendingWorkItemCount > 0 || BusyWorkers > 0;
+
+        static int BusyWorkers
+        {
+            get
+            {
+                ThreadPool.GetMaxThreads(out var max, out _);
+                ThreadPool.GetAvailableThreads(out var available, out _);
+                return max - available;
+            }
+        }
 
         public static void Watch() => DiagnosticListener.AllListeners.Subscribe(Instance);
 
