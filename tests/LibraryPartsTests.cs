@@ -68,6 +68,8 @@ namespace Tests
             Assert.Equal(new[] { "", "Top", "", "B", "" }, sections.Select(s => s.Text));
             Assert.Equal(new[] { null, "", null, "/b", null }, sections.Select(s => s.Link));
             Assert.Equal("no links", converter.ProcessString("no links").Single().Text);
+            // Text that is not loaded yet shows as empty.
+            Assert.Equal("", ((FormattedString)converter.Convert(null, typeof(FormattedString), new Binding(), null)).ToString());
         }
 
         [Fact]
@@ -88,9 +90,16 @@ namespace Tests
                     new BulletListEntry { StringArray = new[] { "Home" } },
                 },
             };
-            var rows = ((Grid)list.Content).Children.Cast<Label>().GroupBy(Grid.GetRow).OrderBy(r => r.Key)
-                .Select(r => string.Join(" ", r.OrderBy(Grid.GetColumn).Select(l => l.Text)));
-            Assert.Equal(new[] { "Before you start", "1. Sign in", "a. Tap", "b. Type", "2. Pick a page", "a. Home", "Call us if stuck" }, rows);
+            string[] Rows() => ((Grid)list.Content).Children.Cast<Label>().GroupBy(Grid.GetRow).OrderBy(r => r.Key)
+                .Select(r => string.Join(" ", r.OrderBy(Grid.GetColumn).Select(l => l.Text))).ToArray();
+            Assert.Equal(new[] { "Before you start", "1. Sign in", "a. Tap", "b. Type", "2. Pick a page", "a. Home", "Call us if stuck" }, Rows());
+            // New data replaces the rows; cleared data or a null title leaves the list as it is.
+            list.Data = new BulletListData { Title = "Next", Entries = new[] { new BulletListEntry { String = "Go" } } };
+            Assert.Equal(new[] { "Next", "1. Go" }, Rows());
+            Assert.Equal(2, ((Grid)list.Content).RowDefinitions.Count);
+            list.Data = null;
+            list.TitleText = null;
+            Assert.Equal(new[] { "", "1. Go" }, Rows());
         }
 
         [Fact]

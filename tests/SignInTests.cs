@@ -50,6 +50,14 @@ namespace Tests
                 var screen = SignIn(phone, "ben", "maple7");
                 Assert.Contains($"web: {tenant.BaseUrl}/m/welcome \"Before you start\"", screen);
                 Assert.DoesNotContain("GET /m/home", tenant.RequestLog);
+                // The next user gets the first menu page, and the interstitial page is no
+                // top-level page for them.
+                phone.Do("menu");
+                phone.Do("tap Log out");
+                phone.Do("tap Yes");
+                Assert.Contains($"web: {tenant.BaseUrl}/m/home \"Welcome home\"", SignIn(phone, "anna", "tulip42"));
+                phone.Do("link /m/welcome");
+                Assert.Contains("\"Welcome home\"", phone.Do("back"));
             }
         }
     }

@@ -29,7 +29,7 @@ namespace welviRel.Controls
 
         public string TitleText
         {
-            get { return GetValue(TitleTextProperty).ToString(); }
+            get { return GetValue(TitleTextProperty)?.ToString(); }
             set { SetValue(TitleTextProperty, value); }
         } 
 
@@ -38,7 +38,7 @@ namespace welviRel.Controls
         {
             // Get pretty with the control definition and get at this controls UI widgets
             // title.Text = "something" would require a reference to the BulletList instance
-            ((BulletList)bindable).title.Text = newValue.ToString();
+            ((BulletList)bindable).title.Text = newValue?.ToString();
         }
 
         public static readonly BindableProperty DataProperty = BindableProperty.Create(
@@ -73,7 +73,7 @@ namespace welviRel.Controls
             BulletList me = (BulletList)bindable;
             var text = (BulletListData)newValue;
 
-            if (me.FormattingSpec != null) // in case we're created manually without a FormattingSpec into a BindingContext, but data gets set soon enough.
+            if (me.FormattingSpec != null && text != null) // in case we're created manually without a FormattingSpec into a BindingContext, but data gets set soon enough.
             {
                 me.LoadData(text);
             }
@@ -85,9 +85,19 @@ namespace welviRel.Controls
             title.TextColor = FormattingSpec.TitleColor;
             title.FontSize = FormattingSpec.TitleFontSize;
 
-            // Numbering restarts at "1." and "a." on each load.
+            // Numbering restarts at "1." and "a." on each load, and the rows below the title are
+            // replaced, not added to.
             level1 = 0;
             level2 = 0;
+            rows = 0;
+            while (grid.Children.Count > 1)
+            {
+                grid.Children.RemoveAt(grid.Children.Count - 1);
+            }
+            while (grid.RowDefinitions.Count > 1)
+            {
+                grid.RowDefinitions.RemoveAt(grid.RowDefinitions.Count - 1);
+            }
 
             foreach (var entry in data.Entries)
             {

@@ -27,9 +27,8 @@ namespace welviRel.Helpers
                     var rawValue = dictionary[resourceName];
                     if (rawValue is OnPlatform<T> onPlatform)
                     {
-                        // Only the first platform name in each entry is compared, so an entry
-                        // listing several platforms matches only the first.
-                        return onPlatform.Platforms.FirstOrDefault(p => p.Platform[0] == Device.RuntimePlatform)?.Value as T;
+                        // An entry listing several platforms matches any of them.
+                        return onPlatform.Platforms.FirstOrDefault(p => p.Platform.Contains(Device.RuntimePlatform))?.Value as T;
                     }
                     else
                     {

@@ -18,8 +18,8 @@ namespace welviRel.Helpers
         {
             var formattedString = new FormattedString();
 
-            // A null value makes Regex.Matches throw ArgumentNullException.
-            foreach (var section in ProcessString((string)value))
+            // A null value, as before the bound data loads, is shown as empty text.
+            foreach (var section in ProcessString((string)value ?? string.Empty))
             {
                 // parameter must be a Binding, or the cast throws. A Source that is not a TapLabel
                 // leaves label null.

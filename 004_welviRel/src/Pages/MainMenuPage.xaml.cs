@@ -143,6 +143,11 @@ namespace welviRel.Pages
 
             InitializeComponent();
 
+            // The page this one replaces stops taking login changes.
+            if (Instance != null)
+            {
+                MessagingCenter.Unsubscribe<MC>(Instance, "LoginStateChanged");
+            }
             Instance = this;
 
             // The designer has no IoC container, so resolving services and binding there is
@@ -157,7 +162,7 @@ namespace welviRel.Pages
                     Icon = "slideout.png",
                 };
 
-                MessagingCenter.Subscribe<MC>(IC.MC, "LoginStateChanged", (sender) =>
+                MessagingCenter.Subscribe<MC>(this, "LoginStateChanged", (sender) =>
                 {
                     if (_loginResult.IsAuthenticated)
                     {
@@ -172,6 +177,8 @@ namespace welviRel.Pages
         public void InitMenu(ICollection<DownloadImageResult> menuList)
         {
             menuItems = new List<DrawerMenuItem>();
+            // The list is cleared in place, since the web view holds it as its top-level URLs.
+            _menuUrls.Clear();
 
             foreach (DownloadImageResult data in menuList)
             {
@@ -190,8 +197,7 @@ namespace welviRel.Pages
                     MenuDetails = data
                 });
 
-                // URLs are stored lower-cased and appended, never cleared, so a second InitMenu
-                // call shifts URL positions away from menu positions.
+                // URLs are stored lower-cased, at the same positions as their menu items.
                 _menuUrls.Add(data.MenuItem.Url.ToLowerInvariant());
            }
 

@@ -47,6 +47,12 @@ namespace welviRel.Pages
 		public MainPage()
 		{
 			_deviceType = GlobalFunctions.DeviceType;
+			// The page this one replaces stops taking login changes and timeouts.
+			if (instance != null)
+			{
+				MessagingCenter.Unsubscribe<MC>(instance, "LoginStateChanged");
+				MessagingCenter.Unsubscribe<MC>(instance, "TimedOut");
+			}
 			instance = this;
 
 			_mainLayout = new StackLayout { Spacing = 0, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
@@ -72,8 +78,8 @@ namespace welviRel.Pages
 			_webView.Navigated += OnWebViewNavigated;
 			_webView.RegisterTopLevelUrls(MainMenuPage.Instance.MenuUrls);
 
-			MessagingCenter.Subscribe<MC>(IC.MC, "LoginStateChanged", OnLoginStateChanged);
-			MessagingCenter.Subscribe<MC>(IC.MC, "TimedOut", OnTimedOut);
+			MessagingCenter.Subscribe<MC>(this, "LoginStateChanged", OnLoginStateChanged);
+			MessagingCenter.Subscribe<MC>(this, "TimedOut", OnTimedOut);
 		}
 
 		protected override void OnAppearing()
@@ -164,6 +170,8 @@ namespace welviRel.Pages
 
 			DependencyService.Get<ILoadingPageService>().HideLoadingPage();
 
+			// Detached first, so preparing the page again after a new login adds it once.
+			_webView.HistoryChanged -= _webView_HistoryChanged;
 			_webView.HistoryChanged += _webView_HistoryChanged;
 
 			_webView.RegisterJavaScriptAction(HandleJavaScriptAction);
@@ -182,6 +190,8 @@ namespace welviRel.Pages
 			}
 			else
 			{
+				// A previous user's unfinished interstitial page no longer blocks the menu.
+				_handlingInterstitialWebPage = false;
 				MainMenuPage.Instance.SelectFirstEntry();
 			}
 		}
@@ -525,16 +535,13 @@ namespace welviRel.Pages
 			}
 			// Reselecting the current tab does not raise SelectionChanged, so the selection is
 			// applied directly. JS cannot trigger More because that would need the action sheet.
-			if (segmentedControl.SelectedIndex == index)
+			if (segmentedControlHasMore && index == MaxSegmentControlEntries - 1)
 			{
-				if (segmentedControlHasMore && index == MaxSegmentControlEntries - 1)
-				{
-					Log.e(TAGJS, "error: can't select more button with JS");
-				}
-				else
-				{
-					await ExecuteSelectionChanged(index, false);
-				}
+				Log.e(TAGJS, "error: can't select more button with JS");
+			}
+			else if (segmentedControl.SelectedIndex == index)
+			{
+				await ExecuteSelectionChanged(index, false);
 			}
 			else
 			{
