@@ -20,11 +20,13 @@ namespace Tests
             {
                 SignInTests.SignIn(phone, "anna", "tulip42");
                 var folder = Path.Combine(phone.Data, "Documents", "IXCH", "1.0(1)");
-                foreach (var file in new[] { "/lib/site.css", "/lib/site.js", "/images/logo.png" })
+                foreach (var file in new[] { "/lib/site.css", "/lib/site.js", "/images/logo.png", "/lib/WebResource.axd?d=pier" })
                 {
                     Assert.Equal(1, Count(tenant, file));
                     Assert.True(File.Exists(Path.Combine(folder, Md5(tenant.BaseUrl + file))), file);
                 }
+                // The server has no shared.css: its error page is not kept as the file.
+                Assert.False(File.Exists(Path.Combine(folder, Md5(tenant.BaseUrl + "/lib/shared.css"))));
                 phone.Do("menu");
                 Assert.Contains("\"Harbour news\"", phone.Do("tap News"));
                 Assert.Equal(1, Count(tenant, "/m/news"));

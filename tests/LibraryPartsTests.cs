@@ -161,6 +161,8 @@ namespace Tests
             Directory.CreateDirectory(Path.Combine(resources, "drawable"));
             using (var wide = new SKBitmap(40, 20))
                 File.WriteAllBytes(Path.Combine(resources, "drawable", "wide.png"), wide.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            using (var tall = new SKBitmap(20, 40))
+                File.WriteAllBytes(Path.Combine(resources, "drawable", "tall.png"), tall.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             var before = StandInSystem.ResourcesFolder;
             StandInSystem.ResourcesFolder = resources;
             try
@@ -179,6 +181,10 @@ namespace Tests
                 var resized = images.DownloadResizeImageWithAspectRatio("http://127.0.0.1:1/img/Wide.png", 20, 50);
                 Assert.Equal((20f, 10f), (resized.Width, resized.Height));
                 Assert.Equal(10, SKBitmap.Decode(resized.Data).Height);
+                // A portrait image is scaled to the height.
+                resized = images.DownloadResizeImageWithAspectRatio("http://127.0.0.1:1/img/Tall.png", 50, 20);
+                Assert.Equal((10f, 20f), (resized.Width, resized.Height));
+                Assert.Equal(20, SKBitmap.Decode(resized.Data).Height);
             }
             finally
             {

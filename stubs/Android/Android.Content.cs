@@ -71,6 +71,10 @@ namespace Android.Content
         Private = 0,
     }
 
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+    }
+
     public class Intent : Java.Lang.Object
     {
         public const string ActionMain = "android.intent.action.MAIN";

@@ -99,6 +99,9 @@ namespace Square.OkHttp3
 
         public int Code { get; }
 
+        // A 2xx status.
+        public bool IsSuccessful => Code >= 200 && Code < 300;
+
         public ResponseBody Body() => _body;
     }
 

@@ -70,8 +70,8 @@ namespace welviRel.Droid.Dependencies
                 var height = bitmap.Height;
                 var width = bitmap.Width;
 
-                // Only a portrait image with a positive maxHeight takes this branch: the width is
-                // computed but the bitmap and buffer stay unscaled.
+                // A portrait image with a positive maxHeight is scaled to maxHeight keeping the
+                // aspect ratio.
                 if (height > width && maxHeight > 0)
                 {
                     maxWidth = width / (height / maxHeight);
@@ -82,14 +82,14 @@ namespace welviRel.Droid.Dependencies
                     // the aspect ratio; e.g. 800x400 with maxWidth 200 gives height 400/(800/200)
                     // = 100.
                     maxHeight = height / (width / maxWidth);
+                }
 
-                    var scaledImage = Bitmap.CreateScaledBitmap(bitmap, (int)maxWidth, (int)maxHeight, false);
-                    // get bytes of scaled down image
-                    using (var scaledImageStream = new MemoryStream())
-                    {
-                        scaledImage.Compress(Bitmap.CompressFormat.Png, 100, scaledImageStream);
-                        buffer = scaledImageStream.ToArray();
-                    }
+                var scaledImage = Bitmap.CreateScaledBitmap(bitmap, (int)maxWidth, (int)maxHeight, false);
+                // get bytes of scaled down image
+                using (var scaledImageStream = new MemoryStream())
+                {
+                    scaledImage.Compress(Bitmap.CompressFormat.Png, 100, scaledImageStream);
+                    buffer = scaledImageStream.ToArray();
                 }
 
                 return new DownloadImageResult

@@ -91,11 +91,11 @@ namespace welviRel.library.Droid.Controls
         {
             var uri = global::Android.Net.Uri.Parse(url);
             var lastSegment = uri.LastPathSegment ?? string.Empty;
-            // The .axd handlers are matched by segment prefix because their URLs carry query
-            // strings that come after the extension.
+            // The .axd handlers are matched by segment prefix, in any case, because their URLs
+            // carry query strings that come after the extension.
             return 
                     (url.StartsWith(IC.BaseHostUrl, StringComparison.OrdinalIgnoreCase) &&
-                    (url.EndsWith(".js") || url.EndsWith(".css") || lastSegment.StartsWith("DXR.axd") || lastSegment.StartsWith("ScriptResource.axd") || lastSegment.StartsWith("WebResource.axd") || url.EndsWith(".png") || url.EndsWith(".jpg") || url.EndsWith(".gif") || url.EndsWith(".jpeg")));
+                    (url.EndsWith(".js") || url.EndsWith(".css") || lastSegment.StartsWith("DXR.axd", StringComparison.OrdinalIgnoreCase) || lastSegment.StartsWith("ScriptResource.axd", StringComparison.OrdinalIgnoreCase) || lastSegment.StartsWith("WebResource.axd", StringComparison.OrdinalIgnoreCase) || url.EndsWith(".png") || url.EndsWith(".jpg") || url.EndsWith(".gif") || url.EndsWith(".jpeg")));
         }
 
         WebResourceResponse HandleRequest(IWebResourceRequest request)
@@ -177,12 +177,15 @@ namespace welviRel.library.Droid.Controls
                     request2.AddHeader("Cookie", String.Join(";", cookies));
                 }
 
-                // Up to 3 tries; an empty body is retried and is never written to the cache.
+                // Up to 3 tries; an empty body is retried, and neither it nor an error answer is
+                // written to the cache.
                 for (var retries = 0; retries < 3; retries++)
                 {
                     // Runs synchronously, which the WebView allows because it calls
                     // ShouldInterceptRequest off the UI thread.
                     var ok_response = client.NewCall(request2.Build()).Execute();
+                    if (!ok_response.IsSuccessful)
+                        break;
                     if (mime.StartsWith("image", StringComparison.OrdinalIgnoreCase))
                     {
                         encoding = "binary";
@@ -208,8 +211,8 @@ namespace welviRel.library.Droid.Controls
             {
             }
 
-            // Null on any failure or after three empty replies, so the WebView loads the resource
-            // itself.
+            // Null on any failure, an error answer or after three empty replies, so the WebView
+            // loads the resource itself.
             return null;
         }
 

@@ -60,7 +60,7 @@ namespace welviRel.library.Droid.Dependencies
             _interval = interval;
             _callback = callback;
 
-            if (_timer != null) { StopTimer(); }
+            if (_timer != null) { StopTimer(); _timer.Dispose(); }
 
             // create and setup the timer
             _timer = new System.Timers.Timer(interval.TotalMilliseconds);

@@ -277,7 +277,15 @@ namespace welviRel.library.Droid.Renderers
                 if (externalSchemes.Contains(request.Url.Scheme))
                 {
                     var intent = new Intent(Intent.ActionView, request.Url);
-                    view.Context.StartActivity(intent);
+                    try
+                    {
+                        view.Context.StartActivity(intent);
+                    }
+                    catch (ActivityNotFoundException ex)
+                    {
+                        // No app on the device handles the link's scheme.
+                        Log.e("WEB", ex, "ShouldOverrideUrlLoading");
+                    }
                     return true;
                 }
 
