@@ -76,7 +76,7 @@ namespace zenlaVel
                 _resources = new Dictionary<string, byte[]>();
                 foreach (var resource in assembly.GetManifestResourceNames())
                 {
-                    var stream = assembly.GetManifestResourceStream(resource);
+                    using (var stream = assembly.GetManifestResourceStream(resource))
                     using (var memstream = new MemoryStream())
                     {
                         stream.CopyTo(memstream);
@@ -97,8 +97,9 @@ namespace zenlaVel
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                welviRel.Log.e("RES", ex);
             }
         }
 
