@@ -1,5 +1,5 @@
 // Stand-in for the phone: Xamarin.Essentials.Platform, the Android-only part of Essentials that
-// 001 calls (the other Essentials types stand in stubs/FormsLibs).
+// SolsaTor.Droid calls (the other Essentials types stand in stubs/FormsLibs).
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
