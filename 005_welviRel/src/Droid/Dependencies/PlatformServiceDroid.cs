@@ -46,7 +46,7 @@ namespace welviRel.Droid.Dependencies
         public string GetCurrentVersion() => GetAppVersion();
 
         /// <summary>
-        /// 004 carries the level in the tag, as "[tag]/D"; a tag without one logs at D.
+        /// welviRel.Log carries the level in the tag, as "[tag]/D"; a tag without one logs at D.
         /// </summary>
         public void Log(string tag, string msg) =>
             Log(tag.Length > 2 && tag[tag.Length - 2] == '/' ? tag[tag.Length - 1] : 'D', tag, msg);
