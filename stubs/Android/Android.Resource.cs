@@ -1,5 +1,5 @@
-// Stand-in for the phone: the framework's resource ids (android.R) that 005 names, the Manifest
-// class and the Android.Media namespace that 005 imports.
+// Stand-in for the phone: the framework's resource ids (android.R) that welviRel.Droid names, the Manifest
+// class and the Android.Media namespace that welviRel.Droid imports.
 namespace Android
 {
     public sealed class Resource
@@ -29,6 +29,6 @@ namespace Android
 
 namespace Android.Media
 {
-    // 005 imports the namespace and uses nothing from it.
+    // welviRel.Droid imports the namespace and uses nothing from it.
     internal sealed class NamespaceMarker { }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the phone: the Android.Runtime attributes and types (Xamarin.Android's binding
-// layer) that 001 and 005 name. There is no JNI here, so they only carry what they are given.
+// layer) that SolsaTor.Droid and welviRel.Droid name. There is no JNI here, so they only carry what they are given.
 using System;
 
 namespace Android.Runtime

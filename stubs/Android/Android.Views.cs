@@ -1,4 +1,4 @@
-// Stand-in for the phone: Android.Views (View, ViewGroup, Window, the flags 001 and 005 use, and
+// Stand-in for the phone: Android.Views (View, ViewGroup, Window, the flags SolsaTor.Droid and welviRel.Droid use, and
 // LayoutInflater, which inflates the app's layouts).
 // Views form a real tree (parent, children, ids, layout parameters, padding, background) that
 // the stand-in phone walks to draw the screen as text; nothing is measured or painted.

@@ -1,4 +1,4 @@
-// Stand-in for the phone: Android.Widget views that 001 and 005 use (TextView, EditText, Button,
+// Stand-in for the phone: Android.Widget views that SolsaTor.Droid and welviRel.Droid use (TextView, EditText, Button,
 // Switch, ListView, FrameLayout). A TextView keeps its text, applying its input filters to it as
 // Android does; nothing is drawn.
 using System;

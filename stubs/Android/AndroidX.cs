@@ -1,4 +1,4 @@
-// Stand-in for the phone: the AndroidX types that 001 and 005 reach (AppCompatActivity, Toolbar,
+// Stand-in for the phone: the AndroidX types that SolsaTor.Droid and welviRel.Droid reach (AppCompatActivity, Toolbar,
 // DrawerLayout, NotificationCompat.Builder) and the drawer icon that the platform gives the toolbar.
 using Android.App;
 using Android.Content;

@@ -1,5 +1,5 @@
 // Stand-in for the phone: the Java.Lang, Java.Lang.Reflect, Java.Interop and Java.Net types that
-// 001 and 005 call. There is no Java VM here: a Java object is a plain .NET object, and
+// SolsaTor.Droid and welviRel.Droid call. There is no Java VM here: a Java object is a plain .NET object, and
 // Java reflection (Class.ForName, GetMethod, GetDeclaredField, Invoke) looks at the stand-in's own
 // .NET types, with Java names mapped to .NET ones ("android.app.AppOpsManager" to
 // Android.App.AppOpsManager, "checkOpNoThrow" to CheckOpNoThrow, "OP_POST_NOTIFICATION" to the
@@ -222,6 +222,6 @@ namespace Java.Interop
 
 namespace Java.Net
 {
-    // 005 imports the namespace and uses nothing from it.
+    // welviRel.Droid imports the namespace and uses nothing from it.
     internal sealed class NamespaceMarker { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the phone: the Xamarin plugins that 001 and 005 call on Android
+// Stand-in for the phone: the Xamarin plugins that SolsaTor.Droid and welviRel.Droid call on Android
 // (Plugin.PushNotification, Plugin.CurrentActivity, Plugin.Fingerprint, Rg.Plugins.Popup,
 // FFImageLoading). Each keeps what it is given; the push plugin takes messages from the stand-in
 // phone as Firebase messaging would hand them over.

@@ -1,4 +1,4 @@
-// Stand-in for the phone: Square.OkHttp3, the part 005 calls. Requests are real: each call is
+// Stand-in for the phone: Square.OkHttp3, the part welviRel.Droid calls. Requests are real: each call is
 // sent through System.Net.Http.HttpClient, synchronously, as OkHttp's Execute is. Like a plain
 // OkHttpClient it keeps no cookies and follows redirects.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the phone: Xamarin.Forms.Platform.Android, the part 001 and 005 build on
+// Stand-in for the phone: Xamarin.Forms.Platform.Android, the part SolsaTor.Droid and welviRel.Droid build on
 // (FormsAppCompatActivity, the renderer base classes, Platform's renderer calls, ColorExtensions)
 // and the UI-thread posting that the platform services, timers and WebView use. A renderer is
 // made through Registrar for an element's type, as on a phone; the built-in renderers here make
