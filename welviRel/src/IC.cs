@@ -145,7 +145,7 @@ namespace welviRel
 
 				// iOS refers to the font by family name, other platforms by its file name.
 				if (Device.RuntimePlatform == Device.iOS)
-					return "FontAwesome";
+					return FontAwesomeIcon.Typeface;
 
 				return "FontAwesome.ttf";
 			}

@@ -25,7 +25,7 @@ namespace welviRel.Common
         public static string[] DeviceType => new[]
         {
             Device.Idiom == TargetIdiom.Tablet ? "androidtablet" : "androidphone",
-            "Android"
+            Device.Android
         };
 
         /// <summary>

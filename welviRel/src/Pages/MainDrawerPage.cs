@@ -49,7 +49,7 @@ namespace welviRel.Pages
                     IsPresented = false;
                 }
 
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     // On Android the drawer's close animation runs after IsPresented is cleared;
                     // waiting lets it finish before the page changes.
@@ -59,7 +59,7 @@ namespace welviRel.Pages
 
             // The name "LogOutAction" is matched exactly; any other entry is treated as a page to
             // open.
-            if (menuItem.name == "LogOutAction")
+            if (menuItem.name == SimpleMenuItem.LogoutMenuAction)
             {
                 _mainPage.LogOutButtonPop();
             }

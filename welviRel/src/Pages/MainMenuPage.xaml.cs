@@ -240,7 +240,7 @@ namespace welviRel.Pages
                 return;
             }
             var item = (DrawerMenuItem)e.SelectedItem;
-            if (item.MenuDetails.MenuItem.name == "LogOutAction")
+            if (item.MenuDetails.MenuItem.name == SimpleMenuItem.LogoutMenuAction)
             {
                 // Log-out is not kept as the selection: the highlight goes back to the last real
                 // page, and the flag stops that change from navigating again.

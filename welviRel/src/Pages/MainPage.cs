@@ -212,28 +212,28 @@ namespace welviRel.Pages
 				var data = JsonConvert.DeserializeObject<JsCommand>(dataStr);
 				switch (data.Command)
 				{
-					case "set_title":
+					case JsCommand.SetTitle:
 						SetPageTitle(data.Parameter);
 						break;
-					case "reset_title":
+					case JsCommand.ResetTitle:
 						ResetPageTitle();
 						break;
-					case "set_back_button":
+					case JsCommand.SetBackButton:
 						SetBackButton(data.Parameter);
 						break;
-					case "reset_back_button":
+					case JsCommand.ResetBackButton:
 						ResetBackButton();
 						break;
-					case "set_nav_text_color":
+					case JsCommand.SetNavTextColor:
 						SetNavigationBarTextColor(data.Parameter);
 						break;
-					case "reset_nav_text_color":
+					case JsCommand.ResetNavTextColor:
 						ResetNavigationBarTextColor();
 						break;
-					case "tabbar_visibility":
+					case JsCommand.TabBarVisibility:
 						TabBarVisibility(data.Parameter);
 						break;
-					case "tabbar_select":
+					case JsCommand.TabBarSelect:
 						// tabbar_select triggers its own navigation, so it cannot be combined with
 						// a redirect in the same call from the page.
 						Log.d(TAGJS, string.Format("WARNING: command {0} can never be submitted with a REDIRECT command, you must choose one or the other", data.Command));
@@ -428,7 +428,7 @@ namespace welviRel.Pages
 							// highlighted.
 							if (segmentedControlHasMore && index >= segmentedControlLength - 1)
 							{
-								if (menuPage.MenuEntries[index].Name != "LogOutAction")
+								if (menuPage.MenuEntries[index].Name != SimpleMenuItem.LogoutMenuAction)
 								{
 									segmentedControl.SelectedIndex = segmentedControlLength - 1;
 								}

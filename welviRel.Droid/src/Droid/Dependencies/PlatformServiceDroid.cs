@@ -86,7 +86,7 @@ namespace welviRel.Droid.Dependencies
                 FirebaseApp.InitializeApp(_appContext);
 
                 // Setup notification channel
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     PushNotificationManager.DefaultNotificationChannelId = NotificationChannelId;
                     PushNotificationManager.DefaultNotificationChannelName = NotificationChannelName;

@@ -45,7 +45,7 @@ namespace welviRel.library.Droid.Renderers
 
             private void OnActivityResult(int requestCode, Result resultCode, Intent data)
             {
-                if (requestCode != 1 || _filePathCallback == null)
+                if (requestCode != FileChooserResultCode || _filePathCallback == null)
                     return;
 
                 var valueCallback = _filePathCallback;
