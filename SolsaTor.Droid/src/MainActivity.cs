@@ -73,10 +73,9 @@ namespace SolsaTor.Droid
 
             // These window changes run after LoadApplication, once the Forms content is in place,
             // to let the app draw behind the system bars.
-            var m = Window;
-            m.ClearFlags(Android.Views.WindowManagerFlags.TranslucentStatus);
-            m.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
-            m.DecorView.Background = null;
+            Window.ClearFlags(Android.Views.WindowManagerFlags.TranslucentStatus);
+            Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
+            Window.DecorView.Background = null;
 
             // The fingerprint plugin needs the current activity to show its prompt; the resolver
             // always returns this activity.

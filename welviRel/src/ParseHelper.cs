@@ -106,8 +106,7 @@ namespace welviRel
                     // "none" stops the scan and wins over anything before or after it, so
                     // "bold|none" gives None.
                     case "none":
-                        resultValue = FontAttributes.None;
-                        return resultValue;
+                        return FontAttributes.None;
 
                     case "bold":
                         resultValue |= FontAttributes.Bold;

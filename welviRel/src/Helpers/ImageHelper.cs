@@ -68,9 +68,7 @@ namespace welviRel.Helpers
                 // The requested width in physical pixels becomes the longest side passed to the
                 // loader, so images are fetched at screen resolution.
                 double maxdim = widthInICUnits * ICDefinedRealPixelsUnit;
-                var result = Common.GlobalFunctions.LoadImageDataFromUrlAndModifyTheImageWithAspectRatio(Common.GlobalFunctions.GetSimpleImageURL(IC.BaseHostUrl, nonQualifiedUrl), maxdim, 0);
-
-                return result;
+                return Common.GlobalFunctions.LoadImageDataFromUrlAndModifyTheImageWithAspectRatio(Common.GlobalFunctions.GetSimpleImageURL(IC.BaseHostUrl, nonQualifiedUrl), maxdim, 0);
             }
             catch (Exception ex)
             {

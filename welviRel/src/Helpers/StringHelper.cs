@@ -80,9 +80,8 @@ namespace welviRel.Helpers
         {
             // Tags and &nbsp; are removed first, then runs of whitespace shrink to one space.
             // Example: "<b>a</b>&nbsp;  b" becomes "a b".
-            var newValue1 = Regex.Replace(value, "<[^>]+>|&nbsp;", "").Trim();
-            var newValue2 = Regex.Replace(newValue1, @"\s{2,}", " ");
-            return newValue2;
+            var withoutTags = Regex.Replace(value, "<[^>]+>|&nbsp;", "").Trim();
+            return Regex.Replace(withoutTags, @"\s{2,}", " ");
         }
 
         public static bool BothEmpty(string a, string b)

@@ -251,7 +251,7 @@ namespace welviRel.Pages
                 CurrentSelected = item;
             // The index is looked up in the bound list, so it matches the position used by
             // MenuUrls only while both were filled by the same InitMenu call.
-            var index = ((List<DrawerMenuItem>)ListViewMenu.ItemsSource).IndexOf((DrawerMenuItem)e.SelectedItem);
+            var index = ((List<DrawerMenuItem>)ListViewMenu.ItemsSource).IndexOf(item);
             _menuChangesCallback?.Invoke(index, false);
             await MainDrawerPage.Instance.NavigateOnClick(item.MenuDetails.MenuItem);
 

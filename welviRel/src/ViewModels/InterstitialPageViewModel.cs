@@ -21,8 +21,7 @@ namespace welviRel.ViewModels
                 var color = ParseHelper.GetColor(AppSettings.loginPageBackgroundColor, Color.Transparent);
                 // Keeps the login background RGB but forces 0.85 alpha, so any alpha in the
                 // setting is ignored.
-                color = new Color(color.R, color.G, color.B, 0.85d);
-                return color;
+                return new Color(color.R, color.G, color.B, 0.85d);
             }
         }
 

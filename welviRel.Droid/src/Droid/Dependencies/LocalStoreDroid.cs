@@ -49,14 +49,12 @@ namespace welviRel.Droid.Dependencies
 
         public async Task<string> LoadTextAsync(string filename)
         {
-            string text;
             var documentsPath = Path.Combine(DocumentsPath, filename);
             // Throws if the file does not exist; callers should check FileExists first.
             using (var sr = File.OpenText(documentsPath))
             {
-                text = await sr.ReadToEndAsync();
+                return await sr.ReadToEndAsync();
             }
-            return text;
         }
 
         public void SaveFile(string folderName, string filename, object content)

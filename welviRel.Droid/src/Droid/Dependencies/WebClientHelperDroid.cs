@@ -91,8 +91,7 @@ namespace welviRel.Droid.Dependencies
 
             var webRequest = new WebRequestWithCookies();
             //  Request the data from the client using Pcl
-            byte[] requestDetails = await client.UploadValuesTaskAsync(requestUri, values);
-            webRequest.requestDetails = requestDetails;
+            webRequest.requestDetails = await client.UploadValuesTaskAsync(requestUri, values);
             // Only cookies that match requestUri are returned, not everything in the container.
             webRequest.cookieCollection = client.cookieContainer.GetCookies(requestUri);
 
@@ -182,8 +181,7 @@ namespace welviRel.Droid.Dependencies
 
             var webRequest = new WebRequestWithCookies();
             //  Request the data from the client using Pcl
-            byte[] requestDetails = await client.DownloadDataTaskAsync(uri);
-            webRequest.requestDetails = requestDetails;
+            webRequest.requestDetails = await client.DownloadDataTaskAsync(uri);
             webRequest.cookieCollection = client.cookieContainer.GetCookies(uri);
 
             return webRequest;
@@ -207,8 +205,7 @@ namespace welviRel.Droid.Dependencies
 
             var webRequest = new WebRequestWithCookies();
             //  Request the data from the client using Pcl
-            byte[] requestDetails = await client.UploadValuesTaskAsync(uri, new System.Collections.Specialized.NameValueCollection());
-            webRequest.requestDetails = requestDetails;
+            webRequest.requestDetails = await client.UploadValuesTaskAsync(uri, new System.Collections.Specialized.NameValueCollection());
             webRequest.cookieCollection = client.cookieContainer.GetCookies(uri);
 
             return webRequest;

@@ -41,9 +41,9 @@ namespace welviRel.library.Droid
                 // element is reused.
                 if (e.OldElement == null)
                 {
-                    ((TextView)Control).Gravity = Android.Views.GravityFlags.CenterVertical;
+                    Control.Gravity = Android.Views.GravityFlags.CenterVertical;
                     if (NoUnderlineEntryField) {
-                        ((Android.Views.View)Control).SetBackgroundColor(Android.Graphics.Color.Transparent);
+                        Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
                     }
                 }
             }

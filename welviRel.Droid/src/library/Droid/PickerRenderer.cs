@@ -36,7 +36,7 @@ namespace welviRel.library.Droid
             // Control for null.
             if (NoUnderlineEntryField)
             {
-                ((Android.Views.View)Control).SetBackgroundColor(Android.Graphics.Color.Transparent);
+                Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
             }
         }
     }

@@ -24,7 +24,6 @@ namespace welviRel.library.Droid.Controls
 
     	public override void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
     	{
-    		Xamarin.Forms.WebNavigatingEventArgs args = new Xamarin.Forms.WebNavigatingEventArgs(Xamarin.Forms.WebNavigationEvent.NewPage, null, url);
     		base.OnPageStarted(view, url, favicon);
     	}
 
@@ -162,10 +161,6 @@ namespace welviRel.library.Droid.Controls
 
                 IC.CacheMisses++;
 
-                var args = new Xamarin.Forms.WebNavigatingEventArgs(Xamarin.Forms.WebNavigationEvent.NewPage, null, url);
-
-                bool uesless = IsResourceFile(url);
-
                 var currentUser = FreshIOC.Container.Resolve<ILoginResult>();
 
                 var request2 = new Request.Builder().Url(url);
@@ -255,7 +250,6 @@ namespace welviRel.library.Droid.Controls
         #region page finished
         public override void OnPageFinished(WebView view, string url)
         {
-            var ism = IsResourceFile(url);
             base.OnPageFinished(view, url);
         }
         #endregion

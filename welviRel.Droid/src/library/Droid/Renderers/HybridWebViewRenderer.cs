@@ -48,9 +48,8 @@ namespace welviRel.library.Droid.Renderers
                 if (requestCode != FileChooserResultCode || _filePathCallback == null)
                     return;
 
-                var valueCallback = _filePathCallback;
                 var uris = FileChooserParams.ParseResult((int) resultCode, data);
-                valueCallback.OnReceiveValue(uris);
+                _filePathCallback.OnReceiveValue(uris);
                 _filePathCallback = null;
             }
 
