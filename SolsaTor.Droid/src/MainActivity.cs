@@ -63,11 +63,11 @@ namespace SolsaTor.Droid
             }
 
             // The resource cache is handed to the shared app constructor below.
-            EmbeddedResources.EmbeddedResourceCache catchResource = new EmbeddedResources.EmbeddedResourceCache();
+            EmbeddedResources.EmbeddedResourceCache embeddedResourceCache = new EmbeddedResources.EmbeddedResourceCache();
 
             // The screen sizes passed here are raw pixels from DisplayMetrics, unlike
             // getDeviceSize, which returns density-independent units.
-            applicationNew = new welviRel.App(Intent?.GetStringExtra("baseHostUrl") ?? "https://mobile-uat.example", "AllDevices", "SolsaTor", LoadingApplicationImage(), getDeviceSize(), this.Resources.DisplayMetrics.WidthPixels, this.Resources.DisplayMetrics.HeightPixels, catchResource);
+            applicationNew = new welviRel.App(Intent?.GetStringExtra("baseHostUrl") ?? "https://mobile-uat.example", "AllDevices", "SolsaTor", LoadingApplicationImage(), getDeviceSize(), this.Resources.DisplayMetrics.WidthPixels, this.Resources.DisplayMetrics.HeightPixels, embeddedResourceCache);
 
             LoadApplication(applicationNew);
 

@@ -71,11 +71,11 @@ namespace welviRel.Controls
         {
             // Get pretty with the control definition and get at this controls UI widgets
             BulletList me = (BulletList)bindable;
-            var text = (BulletListData)newValue;
+            var data = (BulletListData)newValue;
 
-            if (me.FormattingSpec != null && text != null) // in case we're created manually without a FormattingSpec into a BindingContext, but data gets set soon enough.
+            if (me.FormattingSpec != null && data != null) // in case we're created manually without a FormattingSpec into a BindingContext, but data gets set soon enough.
             {
-                me.LoadData(text);
+                me.LoadData(data);
             }
         }
 

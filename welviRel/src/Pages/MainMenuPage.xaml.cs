@@ -55,12 +55,12 @@ namespace welviRel.Pages
             if (!ViewModel.DrawerHeaderLogoHidden && StringHelper.HasValue(ViewModel.DrawerHeaderLogo) && !logoTopMarginApplied)
             {
                 logoTopMarginApplied = true;
-                var newTopMargin = DrawerLogo.Margin;
-                newTopMargin.Left += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingX);
-                newTopMargin.Right += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingRight);
-                newTopMargin.Top += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingTop);
-                newTopMargin.Bottom += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingBottom);
-                DrawerLogo.Margin = newTopMargin;
+                var newLogoMargin = DrawerLogo.Margin;
+                newLogoMargin.Left += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingX);
+                newLogoMargin.Right += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingRight);
+                newLogoMargin.Top += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingTop);
+                newLogoMargin.Bottom += ImageHelper.GetRealWidth(ViewModel.DrawerHeaderLogoPaddingBottom);
+                DrawerLogo.Margin = newLogoMargin;
                 // -1 means no fixed height; the height then follows the container width below.
                 if (ViewModel.DrawerHeaderLogoHeight != -1)
                 {

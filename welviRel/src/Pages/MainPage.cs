@@ -331,18 +331,18 @@ namespace welviRel.Pages
 			View rootView;
 			if (IC.TabBarApp)
 			{
-				var stackLayout = new Grid
+				var grid = new Grid
 				{
 					HorizontalOptions = LayoutOptions.FillAndExpand,
 					VerticalOptions = LayoutOptions.FillAndExpand,
 					RowSpacing = 0,
 					ColumnSpacing = 0
 				};
-				stackLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
-				stackLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-				stackLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-				stackLayout.Children.Add(_mainLayout, 0, 0);
-				rootView = stackLayout;
+				grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+				grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				grid.Children.Add(_mainLayout, 0, 0);
+				rootView = grid;
 
 				var menuPage = (Application.Current.MainPage as MainDrawerPage)?.Master as MainMenuPage;
 				if (menuPage != null)
@@ -405,9 +405,9 @@ namespace welviRel.Pages
 						}
 					}
 					segmentedControl.ItemsSource = tabBarEntries;
-					stackLayout.Children.Add(segmentedControl, 0, 1);
+					grid.Children.Add(segmentedControl, 0, 1);
 					iPhoneViewSpacer = new BoxView { HeightRequest = DependencyService.Get<IDeviceInfo>().SafeAreaBottomMargin, BackgroundColor = IC.BarBackgroundColor };
-					stackLayout.Children.Add(iPhoneViewSpacer, 0, 2);
+					grid.Children.Add(iPhoneViewSpacer, 0, 2);
 
 					if (IC.IsDrawerApp)
 					{
@@ -461,7 +461,7 @@ namespace welviRel.Pages
 							// More opens the action sheet every time, even when More is already
 							// the selected segment and SelectionChanged would not fire.
 							moreButton.Clicked += async (object o, EventArgs args) => await ExecuteSelectionChanged(MaxSegmentControlEntries - 1, true);
-							stackLayout.Children.Add(moreButton, 0, 1);
+							grid.Children.Add(moreButton, 0, 1);
 						}
 						await ExecuteSelectionChanged(e.Index, false);
 					};

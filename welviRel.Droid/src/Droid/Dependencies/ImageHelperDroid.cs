@@ -124,18 +124,18 @@ namespace welviRel.Droid.Dependencies
                                                         int imgHeight,
                                                         int imageCount)
         {
-            double diff = 0;
+            double shorterSide = 0;
 
             if(DeviceHeight > DeviceWidth)
             {
-                diff = DeviceWidth;
+                shorterSide = DeviceWidth;
             }
             else
             {
-                diff = DeviceHeight;
+                shorterSide = DeviceHeight;
             }
 
-            return (float)(diff / imageCount / imgHeight);
+            return (float)(shorterSide / imageCount / imgHeight);
         }
 
         private (Bitmap, byte[]) GetImage(string uri)

@@ -216,7 +216,7 @@ namespace welviRel.Droid.Dependencies
 
             get
             {
-                var mNotificationManager = (Android.App.AppOpsManager)Android.App.Application.Context.GetSystemService(Context.AppOpsService);
+                var appOpsManager = (Android.App.AppOpsManager)Android.App.Application.Context.GetSystemService(Context.AppOpsService);
                 var appInfo = Android.App.Application.Context.ApplicationInfo;
                 string pkg = Android.App.Application.Context.ApplicationContext.PackageName;
                 int uid = appInfo.Uid;
@@ -225,13 +225,13 @@ namespace welviRel.Droid.Dependencies
                 {
                     // Reflection on hidden AppOpsManager members; any failure falls through to
                     // reporting true.
-                    var notificationClass = Class.ForName("android.app.AppOpsManager");
-                    var checkOpNoThrowMethod = notificationClass.GetMethod("checkOpNoThrow", Integer.Type, Integer.Type, (new Java.Lang.String()).Class);
-                    var field = notificationClass.GetDeclaredField("OP_POST_NOTIFICATION");
+                    var appOpsManagerClass = Class.ForName("android.app.AppOpsManager");
+                    var checkOpNoThrowMethod = appOpsManagerClass.GetMethod("checkOpNoThrow", Integer.Type, Integer.Type, (new Java.Lang.String()).Class);
+                    var field = appOpsManagerClass.GetDeclaredField("OP_POST_NOTIFICATION");
 
                     int value = field.GetInt(Integer.Type);
                     // A mode of 0 means the post-notification operation is allowed for this app.
-                    return ((int)checkOpNoThrowMethod.Invoke(mNotificationManager, value, uid, pkg) == 0);
+                    return ((int)checkOpNoThrowMethod.Invoke(appOpsManager, value, uid, pkg) == 0);
                 }
                 catch (System.Exception ex)
                 {

@@ -117,17 +117,17 @@ namespace welviRel.Droid.Dependencies
                     cookieManager.SetCookie(baseHostNoProtocol, authToken);
 
                     //  Now save it in the siteCookies which is a global in the mobile app
-                    string[] temp = authToken.Split(new[] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    string[] cookieParts = authToken.Split(new[] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries);
                     // Pieces with no '=' or an empty value are still sent to the CookieManager but
                     // are not added to siteCookies.
-                    if (temp.Length == 2 && siteCookies != null)
+                    if (cookieParts.Length == 2 && siteCookies != null)
                     {
                         bool alreadyAdded = false;
                         // A name already in siteCookies is kept as it is, so an older value wins
                         // over the one in the token.
                         foreach (Cookie c in siteCookies)
                         {
-                            if (c.Name == temp[0])
+                            if (c.Name == cookieParts[0])
                             {
                                 alreadyAdded = true;
                                 break;
@@ -136,7 +136,7 @@ namespace welviRel.Droid.Dependencies
 
                         if (!alreadyAdded)
                         {
-                            siteCookies.Add(new Cookie(temp[0], temp[1], "/", baseHostNoProtocol));
+                            siteCookies.Add(new Cookie(cookieParts[0], cookieParts[1], "/", baseHostNoProtocol));
                         }
                     }
 

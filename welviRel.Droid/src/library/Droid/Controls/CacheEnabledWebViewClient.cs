@@ -163,13 +163,13 @@ namespace welviRel.library.Droid.Controls
 
                 var currentUser = FreshIOC.Container.Resolve<ILoginResult>();
 
-                var request2 = new Request.Builder().Url(url);
+                var requestBuilder = new Request.Builder().Url(url);
                 // The user's site cookies are sent by hand because OkHttp does not share the
                 // WebView's cookie store.
                 if (currentUser.siteCookies != null)
                 {
                     var cookies = currentUser.siteCookies.Cast<System.Net.Cookie>().Select(cookie => $"{cookie.Name}={cookie.Value}");
-                    request2.AddHeader("Cookie", String.Join(";", cookies));
+                    requestBuilder.AddHeader("Cookie", String.Join(";", cookies));
                 }
 
                 // Up to 3 tries; an empty body is retried, and neither it nor an error answer is
@@ -178,7 +178,7 @@ namespace welviRel.library.Droid.Controls
                 {
                     // Runs synchronously, which the WebView allows because it calls
                     // ShouldInterceptRequest off the UI thread.
-                    var ok_response = client.NewCall(request2.Build()).Execute();
+                    var ok_response = client.NewCall(requestBuilder.Build()).Execute();
                     if (!ok_response.IsSuccessful)
                         break;
                     if (mime.StartsWith("image", StringComparison.OrdinalIgnoreCase))

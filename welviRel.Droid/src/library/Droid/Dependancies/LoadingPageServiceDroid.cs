@@ -99,8 +99,8 @@ namespace welviRel.library.Droid.Dependancies {
                 //Xamarin.Fomrs BackgroundColor Freezes... Windows all become transparent after the 1st time. Is this a normal problem with Xamarin.Forms? Or its an undocumented trick?
                 dialogPage.Parent = Application.Current.MainPage;
                 dialogPage.Layout(new Rectangle(0, 0, Application.Current.MainPage.Width, Application.Current.MainPage.Height));
-                IVisualElementRenderer nativeLoadingView = dialogPage.GetOrCreateRenderer();
-                this._nativeDialogView = nativeLoadingView.View;
+                IVisualElementRenderer nativeDialogView = dialogPage.GetOrCreateRenderer();
+                this._nativeDialogView = nativeDialogView.View;
 
                 this._dialog = new Dialog(CrossCurrentActivity.Current.Activity);
                 this._dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
